@@ -1,0 +1,35 @@
+using ESRI.ArcGIS.Geometry;
+
+namespace IXVOTEC.TELVOZO.GAPServer
+{
+    /// <summary>
+    /// 输入厂址，输出厂址评估后的保护区
+    /// </summary>
+    public class ProtectedAreaResultInfo
+    {
+        IPolygon m_pProtectedArea = null;
+        double m_GasPressure = 0;
+
+        public ProtectedAreaResultInfo(IPolygon pProtectedArea, double GasPressure)
+        {
+            m_pProtectedArea = pProtectedArea;
+            m_GasPressure = GasPressure;
+        }
+
+        public IPolygon ProtectedArea
+        {
+            get
+            {
+                return m_pProtectedArea;
+            }
+        }
+
+        public double GasPressure
+        {
+            get
+            {
+                return m_GasPressure;
+            }
+        }
+    }
+}
