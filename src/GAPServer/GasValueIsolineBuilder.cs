@@ -148,6 +148,8 @@ namespace IXVOTEC.TELVOZO.GAPServer
                        ZipClassName.GetLayerFullName(EnumLayerName.GAS_Geosphere_emission_Isoline, LayerFullName, EnumGeometryType.POLYLINE));
                     break;
                 default://瓦斯压力等值线图层
+                    m_pIsoLineFeatureLayer = MapLayerManagerLib.MapLayerAOUtil.FindFeatureLayerByNameFromMap(pMap,
+                       ZipClassName.GetLayerFullName(EnumLayerName.GasPressureIsoline, LayerFullName, EnumGeometryType.POLYLINE));
                     break;
             }
         }
@@ -378,6 +380,7 @@ namespace IXVOTEC.TELVOZO.GAPServer
                     {
                         gridValueInfoPoint = new IXVOTEC.TELVOZO.IsolineBuilder.GridDataNodeValueInfo(point.X, point.Y, 0d, point.Z, false, false);
                     }                    
+                    gridValueInfoPoint.D1 = m; gridValueInfoPoint.D2 = i;
                     result[m, i] = gridValueInfoPoint;
                 }
                 m++;

@@ -73,13 +73,13 @@ namespace IXVOTEC.TELVOZO.GAPServer
             m_pGeoCellFatureLayer = MapLayerAOUtil.FindFeatureLayerByNameFromMap(pMap, ZipClassName.GetLayerFullName(EnumLayerName.GeoCell,
                 pIsoLineFillInitInfo.CoalSeamCode, EnumGeometryType.Polygon));
 
+            m_pIsoLineFillFeatureLayer = MapLayerAOUtil.FindFeatureLayerByNameFromMap(pMap, ZipClassName.GetLayerFullName
+                (EnumLayerName.IsoLineFill, pIsoLineFillInitInfo.CoalSeamCode, EnumGeometryType.Polygon));
             switch (m_pIsoLineFillInitInfo.FillValueType)
             {
                 case EnumFillValueType.GasContent:
                     m_pIsoLineFeatureLayer = MapLayerAOUtil.FindFeatureLayerByNameFromMap(pMap, ZipClassName.GetLayerFullName
                         (EnumLayerName.GasContentIsoline, pIsoLineFillInitInfo.CoalSeamCode, EnumGeometryType.Polyline));
-                    m_pIsoLineFillFeatureLayer = MapLayerAOUtil.FindFeatureLayerByNameFromMap(pMap, ZipClassName.GetLayerFullName
-                        (EnumLayerName.IsoLineFill, pIsoLineFillInitInfo.CoalSeamCode, EnumGeometryType.Polygon));
                     break;
                 case EnumFillValueType.GasPressure:
                     m_pIsoLineFeatureLayer = MapLayerAOUtil.FindFeatureLayerByNameFromMap(pMap, ZipClassName.GetLayerFullName
@@ -629,7 +629,7 @@ namespace IXVOTEC.TELVOZO.GAPServer
                     pDicTrueValue.Add(pTempPolygon as IPolygon, 0);
                     pDicFalseValue.Add(pTempPolygon as IPolygon, 0);
                 }
-                if (m_pGasValueIsolineBuilder.GridDataNodeValueInfoArray == null)
+                if (m_pGasValueIsolineBuilder.GridDataNodeValueInfoArray == null || IsForceCreateDepthIsoline)
                 {
                     m_pGasValueIsolineBuilder.CreateGridDataNodeValueInfo(pGeoCellFeature);
                 }

@@ -159,7 +159,7 @@ namespace IXVOTEC.TELVOZO.GAPServer
             }
             get
             {
-                return 5.0;
+                return m_PumpGasContentIn1TCoal;
             }
         }
 
@@ -174,7 +174,7 @@ namespace IXVOTEC.TELVOZO.GAPServer
             }
             get
             {
-                return 0.2;
+                return m_PumpDescendGasP;
             }
         }
 
