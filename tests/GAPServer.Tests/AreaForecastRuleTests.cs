@@ -1,0 +1,114 @@
+using System.Collections.Generic;
+using System.Linq;
+using NetTopologySuite.Geometries;
+using NetTopologySuite.IO;
+using Xunit;
+using IXVOTEC.TELVOZO.GAPCommon;
+
+namespace IXVOTEC.TELVOZO.GAPServer.Tests
+{
+    /// <summary>
+    /// 等值线、等值线填充与区域突出危险性预测所依据的规则
+    /// </summary>
+    public class AreaForecastRuleTests
+    {
+        private static readonly WKTReader m_pWktReader = new WKTReader();
+
+        private static List<Geometry> Shapes(string Sql)
+        {
+            return SampleMine.Rows(Sql).Select(r => m_pWktReader.Read((string)r[0])).ToList();
+        }
+
+        private static double CentroidDepth(Geometry g)
+        {
+            return SampleMine.Depth(g.Centroid.X, g.Centroid.Y);
+        }
+
+        private static bool Fill(string UserLoginID, double IsoValueFrom, double IsoValueTo, EnumFillRangeType pRangeType, bool IsClassification)
+        {
+            return SampleMine.NewServer().DoIsoLineFill(new IsoLineFillInitInfo(IsoValueFrom, IsoValueTo, pRangeType, EnumFillValueType.GasPressure,
+                EnumGasValueForecastMethod.IsoLineMoveHeightAffect, EnumGAPGasValueForecastState.OriginalCoalBed, SampleMine.CoalSeamCode, IsClassification),
+                new TestListener(UserLoginID));
+        }
+
+        [Fact]
+        public void CreateGasValueIsoline_UnderProtectiveSeamMining_DrawsTheLowPressureRoundTheProtectedArea()
+        {
+            IsoLineBuildInitInfo pInfo = new IsoLineBuildInitInfo(0.5, 0.5, 0.25, EnumGasValueType.GasPressure,
+                EnumGasValueForecastMethod.IsoLineMoveHeightAffect, EnumGAPGasValueForecastState.LossPre, SampleMine.CoalSeamCode, true);
+            pInfo.GeoCellOID = 2;
+
+            Assert.True(SampleMine.NewServer().CreateGasValueIsoline(pInfo, new TestListener("lossPre")));
+
+            //2号单元压力都在1.0以上，只有被保护区（残余压力0.35）周围才有0.5的等值线
+            List<Geometry> lstLines = Shapes("SELECT SHAPE FROM GAP_GASPRESSURE_ISOLINE_3 WHERE USERID='lossPre'");
+            Geometry pProtectedArea = m_pWktReader.Read("POLYGON((1400 200,1400 600,1800 600,1800 200,1400 200))");
+            Assert.NotEmpty(lstLines);
+            Assert.All(lstLines.SelectMany(g => g.Coordinates), c => Assert.True(pProtectedArea.Distance(new Point(c)) < 100));
+        }
+
+        [Fact]
+        public void DoIsoLineFill_GreaterThanAndBetweenFillTheDeepPiecesAndTheBand()
+        {
+            Assert.True(Fill("fillGreater", 0.74, 0.74, EnumFillRangeType.GreaterThan, false));
+            Assert.True(Fill("fillBetween", 0.6, 0.74, EnumFillRangeType.Between, false));
+
+            List<Geometry> lstDeep = Shapes("SELECT SHAPE FROM GAP_ISOLINEFILL_3 WHERE USERID='fillGreater' AND ISFILLED=1");
+            List<Geometry> lstShallow = Shapes("SELECT SHAPE FROM GAP_ISOLINEFILL_3 WHERE USERID='fillGreater' AND ISFILLED=0");
+            Assert.True(lstShallow.Max(CentroidDepth) < lstDeep.Min(CentroidDepth));
+            //0.6~0.74之间的带：比0.6浅的块和比0.74深的块都不填充
+            List<Geometry> lstBand = Shapes("SELECT SHAPE FROM GAP_ISOLINEFILL_3 WHERE USERID='fillBetween' AND ISFILLED=1");
+            List<Geometry> lstOutside = Shapes("SELECT SHAPE FROM GAP_ISOLINEFILL_3 WHERE USERID='fillBetween' AND ISFILLED=0");
+            Assert.NotEmpty(lstBand);
+            Assert.Contains(lstOutside, g => CentroidDepth(g) < lstBand.Min(CentroidDepth));
+            Assert.Contains(lstOutside, g => CentroidDepth(g) > lstBand.Max(CentroidDepth));
+        }
+
+        [Fact]
+        public void DoIsoLineFill_WithClassification_NumbersEveryPiece()
+        {
+            Assert.True(Fill("fillClass", 0.6, 0.74, EnumFillRangeType.Between, true));
+
+            List<object[]> lstPieces = SampleMine.Rows("SELECT ISFILLED FROM GAP_ISOLINEFILL_3 WHERE USERID='fillClass' ORDER BY ISFILLED");
+            Assert.True(lstPieces.Count > 2);
+            Assert.Equal(Enumerable.Range(0, lstPieces.Count).Cast<object>().ToArray(), lstPieces.Select(r => r[0]).ToArray());
+        }
+
+        [Fact]
+        public void DoAreaDangerForecast_WithoutOutburstHistory_GradesTheDeepZoneAsGeneralDanger()
+        {
+            AreaDangerForecastInitInfo pInfo = new AreaDangerForecastInitInfo();
+            pInfo.CoalSeamCode = SampleMine.CoalSeamCode;
+            SampleMine.Execute("UPDATE GAP_COALSEAMPARAM SET CoalDngLevel=0");
+            try
+            {
+                Assert.True(SampleMine.NewServer().DoAreaDangerForecast(pInfo, new TestListener("dngLevel0")));
+            }
+            finally
+            {
+                SampleMine.Execute("UPDATE GAP_COALSEAMPARAM SET CoalDngLevel=1");
+            }
+
+            List<object[]> lstZones = SampleMine.Rows("SELECT DNGGRADE, SHAPE FROM GAP_AREADNGRESULT_3 WHERE TSTPERSON='dngLevel0'");
+            Assert.Equal(new object[] { 1, 2 }, lstZones.Select(r => r[0]).Distinct().OrderBy(v => v).ToArray());
+            Assert.Equal(2, lstZones.First(r => m_pWktReader.Read((string)r[1]).Contains(new Point(1600, 500)))[0]);
+        }
+
+        [Fact]
+        public void AreaJobs_ThatCannotRun_ReportFailure()
+        {
+            GAPServerObject pServer = SampleMine.NewServer();
+            TestListener pListener = new TestListener("failures");
+            IsoLineBuildInitInfo pIsolineInfo = new IsoLineBuildInitInfo(0.5, 1.5, 0.25, EnumGasValueType.GasPressure,
+                EnumGasValueForecastMethod.IsoLineMoveHeightAffect, EnumGAPGasValueForecastState.OriginalCoalBed, SampleMine.CoalSeamCode, false);
+            pIsolineInfo.GeoCellOID = 99;
+            AreaDangerForecastInitInfo pDangerInfo = new AreaDangerForecastInitInfo();
+            pDangerInfo.CoalSeamCode = "9";
+
+            Assert.False(pServer.CreateGasValueIsoline(pIsolineInfo, pListener));
+            Assert.False(pServer.DoIsoLineFill(new IsoLineFillInitInfo(0.74, 0.74, EnumFillRangeType.LessThan, EnumFillValueType.GasPressure,
+                EnumGasValueForecastMethod.IsoLineMoveHeightAffect, EnumGAPGasValueForecastState.OriginalCoalBed, "9", false), pListener));
+            Assert.False(pServer.DoAreaDangerForecast(pDangerInfo, pListener));
+        }
+    }
+}
