@@ -103,28 +103,9 @@ namespace ESRI.ArcGIS.Geometry
     }
 
     /// <summary>0 维求交的结果。</summary>
-    public class Multipoint : IGeometry, IPointCollection, IZAware, IClone
+    public class Multipoint : VertexGeometry
     {
-        internal readonly Vertices Vertices = new Vertices();
-
-        public bool ZAware { get; set; }
-        public ISpatialReference SpatialReference { get; set; }
-        public void SnapToSpatialReference() { }
-        public bool IsEmpty { get { return Vertices.IsEmpty; } }
-        public IEnvelope Envelope { get { return WithReference(Vertices.Envelope()); } }
-
-        public int PointCount { get { return Vertices.PointCount; } }
-        public IPoint get_Point(int index) { return Vertices.PointOf(Vertices.At(index), ZAware); }
-        public void AddPoint(IPoint inPoint, ref object before, ref object after) { Vertices.AddPoint(inPoint, before, after); }
-        public void InsertPoints(int index, int count, ref IPoint newPoints) { Vertices.InsertPoints(index, count, newPoints); }
-
-        IEnvelope WithReference(EnvelopeClass envelope)
-        {
-            envelope.SpatialReference = SpatialReference;
-            return envelope;
-        }
-
-        public IClone Clone()
+        public override IClone Clone()
         {
             var copy = new Multipoint { ZAware = ZAware, SpatialReference = SpatialReference };
             copy.Vertices.ReplaceWith(Vertices);

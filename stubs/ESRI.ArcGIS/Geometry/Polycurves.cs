@@ -5,7 +5,10 @@ using ESRI.ArcGIS.esriSystem;
 
 namespace ESRI.ArcGIS.Geometry
 {
-    public class PolylineClass : IPolyline, IPointCollection, ITopologicalOperator, IRelationalOperator, IZAware, IClone
+    /// <summary>
+    /// 顶点自存的几何（多点、折线、多边形）的共同部分：顶点、Z、空间参考、外包、点集合
+    /// </summary>
+    public abstract class VertexGeometry : IGeometry, IPointCollection, IZAware, IClone
     {
         internal readonly Vertices Vertices = new Vertices();
 
@@ -24,7 +27,19 @@ namespace ESRI.ArcGIS.Geometry
             }
         }
 
-        // ICurve / IPolycurve
+        public int PointCount { get { return Vertices.PointCount; } }
+        public IPoint get_Point(int index) { return Vertices.PointOf(Vertices.At(index), ZAware); }
+        public void AddPoint(IPoint inPoint, ref object before, ref object after) { Vertices.AddPoint(inPoint, before, after); }
+        public void InsertPoints(int index, int count, ref IPoint newPoints) { Vertices.InsertPoints(index, count, newPoints); }
+
+        public abstract IClone Clone();
+    }
+
+    /// <summary>
+    /// 折线与多边形的共同部分：ICurve / IPolycurve 与拓扑、关系运算
+    /// </summary>
+    public abstract class Polycurve : VertexGeometry, IRelationalOperator
+    {
         public IPoint FromPoint
         {
             get { return Vertices.GetFromPoint(ZAware); }
@@ -37,7 +52,6 @@ namespace ESRI.ArcGIS.Geometry
             set { Vertices.SetToPoint(value); }
         }
 
-        public double Length { get { return Vertices.Length(false); } }
         public bool IsClosed { get { return Vertices.IsClosed; } }
         public void ReverseOrientation() { Vertices.Reverse(); }
 
@@ -52,11 +66,17 @@ namespace ESRI.ArcGIS.Geometry
         /// <summary>ArcObjects 会变成贝塞尔曲线；这里保留原顶点（即经过全部顶点的折线近似）。</summary>
         public void Smooth(double maxAllowableOffset) { }
 
-        // IPointCollection
-        public int PointCount { get { return Vertices.PointCount; } }
-        public IPoint get_Point(int index) { return Vertices.PointOf(Vertices.At(index), ZAware); }
-        public void AddPoint(IPoint inPoint, ref object before, ref object after) { Vertices.AddPoint(inPoint, before, after); }
-        public void InsertPoints(int index, int count, ref IPoint newPoints) { Vertices.InsertPoints(index, count, newPoints); }
+        public IGeometry Intersect(IGeometry other, esriGeometryDimension resultDimension) { return Topology.Intersect(this, other, resultDimension); }
+        public IGeometry Difference(IGeometry other) { return Topology.Difference(this, other); }
+        public IGeometry Buffer(double distance) { return Topology.Buffer(this, distance); }
+
+        public bool Within(IGeometry other) { return Topology.Within(this, other); }
+        public bool Disjoint(IGeometry other) { return Topology.Disjoint(this, other); }
+    }
+
+    public class PolylineClass : Polycurve, IPolyline, ITopologicalOperator
+    {
+        public double Length { get { return Vertices.Length(false); } }
 
         // ITopologicalOperator
         /// <summary>折线的 Simplify：去掉重复点和退化的部分，不改走向、不打断。</summary>
@@ -67,10 +87,6 @@ namespace ESRI.ArcGIS.Geometry
         {
             get { return Topology.OfDimension(Topology.Nts(this).Boundary, 0, SpatialReference); }
         }
-
-        public IGeometry Intersect(IGeometry other, esriGeometryDimension resultDimension) { return Topology.Intersect(this, other, resultDimension); }
-        public IGeometry Difference(IGeometry other) { return Topology.Difference(this, other); }
-        public IGeometry Buffer(double distance) { return Topology.Buffer(this, distance); }
 
         public void ConstructUnion(IEnumGeometry geometries)
         {
@@ -83,11 +99,7 @@ namespace ESRI.ArcGIS.Geometry
             throw new NotSupportedException("Cut is only provided for polygons");
         }
 
-        // IRelationalOperator
-        public bool Within(IGeometry other) { return Topology.Within(this, other); }
-        public bool Disjoint(IGeometry other) { return Topology.Disjoint(this, other); }
-
-        public IClone Clone()
+        public override IClone Clone()
         {
             var copy = new PolylineClass { ZAware = ZAware, SpatialReference = SpatialReference };
             copy.Vertices.ReplaceWith(Vertices);
@@ -96,66 +108,16 @@ namespace ESRI.ArcGIS.Geometry
     }
 
     /// <summary>coclass 名：new Polygon() 与 new PolygonClass() 得到同一种对象。部分是环（Ring）。</summary>
-    public class Polygon : IPolygon, IPointCollection, IGeometryCollection, ITopologicalOperator2, IRelationalOperator,
-        IArea, IZAware, IZ, IClone
+    public class Polygon : Polycurve, IPolygon, IGeometryCollection, ITopologicalOperator2, IArea, IZ
     {
-        internal readonly Vertices Vertices = new Vertices();
-
-        public bool ZAware { get; set; }
-        public ISpatialReference SpatialReference { get; set; }
-        public void SnapToSpatialReference() { }
-        public bool IsEmpty { get { return Vertices.IsEmpty; } }
-
-        public IEnvelope Envelope
-        {
-            get
-            {
-                var envelope = Vertices.Envelope();
-                envelope.SpatialReference = SpatialReference;
-                return envelope;
-            }
-        }
-
-        // ICurve / IPolycurve / IPolygon
-        public IPoint FromPoint
-        {
-            get { return Vertices.GetFromPoint(ZAware); }
-            set { Vertices.SetFromPoint(value); }
-        }
-
-        public IPoint ToPoint
-        {
-            get { return Vertices.GetToPoint(ZAware); }
-            set { Vertices.SetToPoint(value); }
-        }
-
         /// <summary>周长（未闭合的环计入闭合边）。</summary>
         public double Length { get { return Vertices.Length(true); } }
-        public bool IsClosed { get { return Vertices.IsClosed; } }
         public void Close() { Vertices.Close(); }
-        public void ReverseOrientation() { Vertices.Reverse(); }
-
-        public void QueryPointAndDistance(esriSegmentExtension extension, IPoint inPoint, bool asRatio, IPoint outPoint,
-            ref double distanceAlongCurve, ref double distanceFromCurve, ref bool bRightSide)
-        {
-            Vertices.QueryPointAndDistance(inPoint, asRatio, outPoint, ref distanceAlongCurve, ref distanceFromCurve, ref bRightSide);
-        }
-
-        public void Densify(double maxSegmentLength, double maxDeviation) { Vertices.Densify(maxSegmentLength); }
-
-        /// <summary>ArcObjects 会变成贝塞尔曲线；这里保留原顶点（即经过全部顶点的折线近似）。</summary>
-        public void Smooth(double maxAllowableOffset) { }
 
         /// <summary>有符号面积：顺时针外环为正，逆时针的洞为负。</summary>
         public double Area { get { return Vertices.SignedArea(); } }
 
         public void SetConstantZ(double zLevel) { Vertices.SetConstantZ(zLevel); }
-
-        // IPointCollection：序号跨各环连续编号
-        public int PointCount { get { return Vertices.PointCount; } }
-        public IPoint get_Point(int index) { return Vertices.PointOf(Vertices.At(index), ZAware); }
-        public void AddPoint(IPoint inPoint, ref object before, ref object after) { Vertices.AddPoint(inPoint, before, after); }
-        public void InsertPoints(int index, int count, ref IPoint newPoints) { Vertices.InsertPoints(index, count, newPoints); }
 
         // IGeometryCollection：部分是环
         public int GeometryCount { get { return Vertices.Parts.Count; } }
@@ -203,10 +165,6 @@ namespace ESRI.ArcGIS.Geometry
             }
         }
 
-        public IGeometry Intersect(IGeometry other, esriGeometryDimension resultDimension) { return Topology.Intersect(this, other, resultDimension); }
-        public IGeometry Difference(IGeometry other) { return Topology.Difference(this, other); }
-        public IGeometry Buffer(double distance) { return Topology.Buffer(this, distance); }
-
         /// <summary>本多边形变为枚举中全部几何的并（枚举为空时变为空多边形）。</summary>
         public void ConstructUnion(IEnumGeometry geometries)
         {
@@ -220,11 +178,7 @@ namespace ESRI.ArcGIS.Geometry
             Topology.Cut(this, cutter, out leftGeom, out rightGeom);
         }
 
-        // IRelationalOperator
-        public bool Within(IGeometry other) { return Topology.Within(this, other); }
-        public bool Disjoint(IGeometry other) { return Topology.Disjoint(this, other); }
-
-        public IClone Clone()
+        public override IClone Clone()
         {
             var copy = new PolygonClass { ZAware = ZAware, SpatialReference = SpatialReference, IsKnownSimple = IsKnownSimple };
             copy.Vertices.ReplaceWith(Vertices);
