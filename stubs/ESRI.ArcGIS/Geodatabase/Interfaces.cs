@@ -12,9 +12,7 @@ namespace ESRI.ArcGIS.Geodatabase
 
     public enum esriDatasetType
     {
-        esriDTAny = 1,
         esriDTFeatureClass = 5,
-        esriDTTable = 10,
         esriDTRasterDataset = 12
     }
 

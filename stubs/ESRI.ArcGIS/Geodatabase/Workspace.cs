@@ -21,21 +21,14 @@ namespace ESRI.ArcGIS.Geodatabase
         /// <summary>列的库类型名 -> 参数类型（写 NULL 时也要类型）；认不出时 null。</summary>
         internal static NpgsqlDbType? DbTypeOf(string pgType)
         {
-            string t = (pgType ?? "").ToLowerInvariant();
-            if (t.StartsWith("double")) return NpgsqlDbType.Double;
-            if (t.StartsWith("integer") || t == "int4" || t == "serial") return NpgsqlDbType.Integer;
-            if (t.StartsWith("bigint") || t == "int8") return NpgsqlDbType.Bigint;
-            if (t.StartsWith("smallint") || t == "int2") return NpgsqlDbType.Smallint;
-            if (t.StartsWith("real") || t == "float4") return NpgsqlDbType.Real;
-            if (t.StartsWith("numeric")) return NpgsqlDbType.Numeric;
-            if (t.StartsWith("text")) return NpgsqlDbType.Text;
-            if (t.StartsWith("character varying") || t.StartsWith("varchar")) return NpgsqlDbType.Varchar;
-            if (t.StartsWith("character") || t.StartsWith("bpchar")) return NpgsqlDbType.Char;
-            if (t.StartsWith("timestamp with")) return NpgsqlDbType.TimestampTz;
-            if (t.StartsWith("timestamp")) return NpgsqlDbType.Timestamp;
-            if (t == "date") return NpgsqlDbType.Date;
-            if (t.StartsWith("bool")) return NpgsqlDbType.Boolean;
-            return null;
+            switch (pgType)
+            {
+                case "double precision": return NpgsqlDbType.Double;
+                case "integer": return NpgsqlDbType.Integer;
+                case "text": return NpgsqlDbType.Text;
+                case "timestamp without time zone": return NpgsqlDbType.Timestamp;
+                default: return null;
+            }
         }
     }
 
@@ -70,30 +63,17 @@ namespace ESRI.ArcGIS.Geodatabase
         public IEnumDatasetName get_DatasetNames(esriDatasetType DatasetType)
         {
             List<IDatasetName> names = new List<IDatasetName>();
-            bool any = DatasetType == esriDatasetType.esriDTAny;
             using (NpgsqlConnection conn = PgUtil.Open(m_ConnStr))
             {
-                if (any || DatasetType == esriDatasetType.esriDTFeatureClass)
-                    AddNames(conn, names, TablesSql(true));
-                if (any || DatasetType == esriDatasetType.esriDTTable)
-                    AddNames(conn, names, TablesSql(false));
-                if (any || DatasetType == esriDatasetType.esriDTRasterDataset)
-                {
-                    using (NpgsqlCommand cmd = new NpgsqlCommand("SELECT to_regclass('" + RasterTable + "') IS NOT NULL", conn))
-                        if ((bool)cmd.ExecuteScalar())
-                            AddNames(conn, names, "SELECT name FROM " + RasterTable + " ORDER BY name");
-                }
+                if (DatasetType == esriDatasetType.esriDTFeatureClass)
+                    AddNames(conn, names, "SELECT t.table_name FROM information_schema.tables t WHERE t.table_schema = current_schema()"
+                        + " AND t.table_type = 'BASE TABLE' AND EXISTS (SELECT 1 FROM information_schema.columns c"
+                        + " WHERE c.table_schema = t.table_schema AND c.table_name = t.table_name AND c.column_name = 'shape')"
+                        + " ORDER BY t.table_name");
+                else if (DatasetType == esriDatasetType.esriDTRasterDataset)
+                    AddNames(conn, names, "SELECT name FROM " + RasterTable + " ORDER BY name");
             }
             return new EnumDatasetName(names);
-        }
-
-        private static string TablesSql(bool withShape)
-        {
-            return "SELECT t.table_name FROM information_schema.tables t WHERE t.table_schema = current_schema()"
-                + " AND t.table_type = 'BASE TABLE' AND t.table_name <> '" + RasterTable + "' AND "
-                + (withShape ? "" : "NOT ") + "EXISTS (SELECT 1 FROM information_schema.columns c"
-                + " WHERE c.table_schema = t.table_schema AND c.table_name = t.table_name AND lower(c.column_name) = 'shape')"
-                + " ORDER BY t.table_name";
         }
 
         private static void AddNames(NpgsqlConnection conn, List<IDatasetName> names, string sql)
