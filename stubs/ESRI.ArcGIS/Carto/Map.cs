@@ -97,7 +97,6 @@ namespace ESRI.ArcGIS.Carto
         public IGraphicsContainer GraphicsContainer { get { return this; } }
         public void AddElement(IElement Element, int zorder) { m_Elements.Add(Element); }
         public void DeleteAllElements() { m_Elements.Clear(); }
-        internal List<IElement> Elements { get { return m_Elements; } }
 
         public IEnvelope Extent
         {
