@@ -114,23 +114,13 @@ namespace ESRI.ArcGIS.Geometry
     }
 
     /// <summary>多边形的一个环（IGeometryCollection.get_Geometry 给出的部分），可交给 PolygonClass.AddGeometry。</summary>
-    public class Ring : IGeometry
+    public class Ring : VertexGeometry
     {
-        internal readonly Vertices Vertices = new Vertices();
-        internal bool ZAware;
-
-        public ISpatialReference SpatialReference { get; set; }
-        public void SnapToSpatialReference() { }
-        public bool IsEmpty { get { return Vertices.IsEmpty; } }
-
-        public IEnvelope Envelope
+        public override IClone Clone()
         {
-            get
-            {
-                var envelope = Vertices.Envelope();
-                envelope.SpatialReference = SpatialReference;
-                return envelope;
-            }
+            var copy = new Ring { ZAware = ZAware, SpatialReference = SpatialReference };
+            copy.Vertices.ReplaceWith(Vertices);
+            return copy;
         }
     }
 
