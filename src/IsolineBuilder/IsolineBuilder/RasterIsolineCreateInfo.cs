@@ -17,25 +17,27 @@ namespace IXVOTEC.TELVOZO.IsolineBuilder
         /// <param name="grid">节点格网 grid[i, j]，i 沿X，j 沿Y</param>
         public RasterIsolineCreateInfo(double IsoValueFrom, double IsoValueTo, double IsoValueInterval,
             IPolygon clipPolygon, IEnvelope nodesEnvelope, GridDataNodeValueInfo[,] grid)
+            : this(IsoValueFrom, IsoValueTo, IsoValueInterval, clipPolygon, nodesEnvelope)
         {
-            this.IsoValueFrom = IsoValueFrom;
-            this.IsoValueTo = IsoValueTo;
-            this.IsoValueInterval = IsoValueInterval;
-            ClipPolygon = clipPolygon;
-            NodesEnvelope = nodesEnvelope;
             GridNodes = grid;
         }
 
         /// <param name="nodes">离散节点列表（在 nodesEnvelope 上按 SrcNodeSpace 插值成格网）</param>
         public RasterIsolineCreateInfo(double IsoValueFrom, double IsoValueTo, double IsoValueInterval,
             IPolygon clipPolygon, IEnvelope nodesEnvelope, List<IsoNodeValueBaseInfo> nodes)
+            : this(IsoValueFrom, IsoValueTo, IsoValueInterval, clipPolygon, nodesEnvelope)
+        {
+            SrcNodes = nodes;
+        }
+
+        private RasterIsolineCreateInfo(double IsoValueFrom, double IsoValueTo, double IsoValueInterval,
+            IPolygon clipPolygon, IEnvelope nodesEnvelope)
         {
             this.IsoValueFrom = IsoValueFrom;
             this.IsoValueTo = IsoValueTo;
             this.IsoValueInterval = IsoValueInterval;
             ClipPolygon = clipPolygon;
             NodesEnvelope = nodesEnvelope;
-            SrcNodes = nodes;
         }
 
         public double IsoValueFrom { get; }
