@@ -37,7 +37,7 @@ namespace IXVOTEC.TELVOZO.GAPServer.Tests
         {
             GAPServerObject pServer = SampleMine.NewServer();
             TestListener pListener = new TestListener("job3");
-            pServer.OnGAPGasValueForecastFinished += pListener.OnGAPGasValueForecastFinished;
+            pServer.OnGAPGasValueForecastFinished += pListener.GAPGasValueForecastFinishedCallback;
 
             Assert.True(pServer.ForecastPointGasValue(SampleMine.PointInfo(1300, 500, 2, EnumGasValueType.GasContent,
                 EnumGasValueForecastMethod.GasContentIsoLineMoveHeightAffect, EnumGAPGasValueForecastState.OriginalCoalBed), pListener));
@@ -52,7 +52,7 @@ namespace IXVOTEC.TELVOZO.GAPServer.Tests
         {
             GAPServerObject pServer = SampleMine.NewServer();
             TestListener pListener = new TestListener("job4");
-            pServer.OnServerSdeMapUpDate += pListener.OnServerSdeMapUpDate;
+            pServer.OnServerSdeMapUpDate += pListener.ServerSdeMapUpDateCallback;
             ILayer pLayerBefore = ServerMapEntity.Instance.SdeMap.get_Layer(0);
             IsoLineBuildInitInfo pInfo = new IsoLineBuildInitInfo(0.5, 1.5, 0.25, EnumGasValueType.GasPressure,
                 EnumGasValueForecastMethod.IsoLineMoveHeightAffect, EnumGAPGasValueForecastState.OriginalCoalBed, SampleMine.CoalSeamCode, false);
@@ -76,7 +76,7 @@ namespace IXVOTEC.TELVOZO.GAPServer.Tests
         {
             GAPServerObject pServer = SampleMine.NewServer();
             TestListener pListener = new TestListener("job5");
-            pServer.OnServerSdeMapUpDate += pListener.OnServerSdeMapUpDate;
+            pServer.OnServerSdeMapUpDate += pListener.ServerSdeMapUpDateCallback;
             IsoLineFillInitInfo pInfo = new IsoLineFillInitInfo(0.74, 0.74, EnumFillRangeType.LessThan, EnumFillValueType.GasPressure,
                 EnumGasValueForecastMethod.IsoLineMoveHeightAffect, EnumGAPGasValueForecastState.OriginalCoalBed, SampleMine.CoalSeamCode, false);
 
@@ -98,7 +98,7 @@ namespace IXVOTEC.TELVOZO.GAPServer.Tests
         {
             GAPServerObject pServer = SampleMine.NewServer();
             TestListener pListener = new TestListener("job6");
-            pServer.OnServerSdeMapUpDate += pListener.OnServerSdeMapUpDate;
+            pServer.OnServerSdeMapUpDate += pListener.ServerSdeMapUpDateCallback;
             AreaDangerForecastInitInfo pInfo = new AreaDangerForecastInitInfo();
             pInfo.CoalSeamCode = SampleMine.CoalSeamCode;
 
@@ -118,7 +118,7 @@ namespace IXVOTEC.TELVOZO.GAPServer.Tests
         {
             GAPServerObject pServer = SampleMine.NewServer();
             TestListener pListener = new TestListener("job7");
-            pServer.OnServerSdeMapUpDate += pListener.OnServerSdeMapUpDate;
+            pServer.OnServerSdeMapUpDate += pListener.ServerSdeMapUpDateCallback;
 
             Assert.Same(pListener, Assert.Single(pServer.OnlineClientInfo));
             Assert.Equal(new[] { "TLZ", "TLZ01", "GAPServer" }, new[] { pServer.GroupCode, pServer.MineCode, pServer.GAPServiceName });
@@ -129,7 +129,7 @@ namespace IXVOTEC.TELVOZO.GAPServer.Tests
         {
             GAPServerObject pServer = SampleMine.NewServer();
             TestListener pListener = new TestListener("job8");
-            pServer.OnNotifyClientServerWillShutdown += pListener.OnNotifyClientServerWillShutdown;
+            pServer.OnNotifyClientServerWillShutdown += pListener.NotifyClientServerWillShutdownCallback;
 
             pServer.NotifyClientServerWillShutdown();
 

@@ -41,8 +41,8 @@ namespace IXVOTEC.TELVOZO.GAPServer.Tests
                 IGAPServer pServer = (IGAPServer)Activator.GetObject(typeof(IGAPServer),
                     "tcp://localhost:" + ConfigurationManager.AppSettings["GAPServerPort"] + "/GAPServer");
                 TestListener pListener = new TestListener("job1");
-                pServer.OnServerSdeMapUpDate += pListener.OnServerSdeMapUpDate;
-                pServer.OnNotifyClientServerWillShutdown += pListener.OnNotifyClientServerWillShutdown;
+                pServer.OnServerSdeMapUpDate += pListener.ServerSdeMapUpDateCallback;
+                pServer.OnNotifyClientServerWillShutdown += pListener.NotifyClientServerWillShutdownCallback;
 
                 Assert.Equal("TLZ01", pServer.MineCode);
                 Assert.Equal("job1", Assert.Single(pServer.OnlineClientInfo).UserLoginID);

@@ -19,26 +19,28 @@ namespace IXVOTEC.TELVOZO.GAPServer.Tests
         public readonly ManualResetEvent ForecastFinished = new ManualResetEvent(false);
         public readonly ManualResetEvent ServerWillShutdown = new ManualResetEvent(false);
         public GAPCommonEventArgs LastArgs;
+        public object Sender;
         public double ForecastValue;
 
         public TestListener(string UserLoginID) : base("TLZ01", UserLoginID, "TESTCLIENT", "127.0.0.1", "GAP")
         {
         }
 
-        public void OnServerSdeMapUpDate(object sender, GAPCommonEventArgs e)
+        protected override void OnServerSdeMapUpDate(object sender, GAPCommonEventArgs e)
         {
             LastArgs = e;
             MapUpdated.Set();
         }
 
-        public void OnGAPGasValueForecastFinished(object sender, GAPCommonEventArgs e, PointGasValueForecastInitInfo pInfo, double GasValue)
+        protected override void OnGAPGasValueForecastFinished(object sender, GAPCommonEventArgs e, PointGasValueForecastInitInfo pInfo, double GasValue)
         {
+            Sender = sender;
             LastArgs = e;
             ForecastValue = GasValue;
             ForecastFinished.Set();
         }
 
-        public void OnNotifyClientServerWillShutdown(object sender)
+        protected override void OnNotifyClientServerWillShutdown(object sender)
         {
             ServerWillShutdown.Set();
         }

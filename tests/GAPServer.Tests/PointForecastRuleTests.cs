@@ -148,7 +148,7 @@ namespace IXVOTEC.TELVOZO.GAPServer.Tests
             PointGasValueForecastInitInfo pInfo = SampleMine.PointInfo(300, 500, 99, EnumGasValueType.GasPressure,
                 EnumGasValueForecastMethod.IsoLineMoveHeightAffect, EnumGAPGasValueForecastState.OriginalCoalBed);
             TestListener pListener = new TestListener("rules");
-            pServer.OnGAPGasValueForecastFinished += pListener.OnGAPGasValueForecastFinished;
+            pServer.OnGAPGasValueForecastFinished += pListener.GAPGasValueForecastFinishedCallback;
 
             Assert.Equal(32767, pServer.ForecastPointGasValue(pInfo, "TLZ01", "rules"));
             Assert.False(pServer.ForecastPointGasValue(pInfo, pListener));

@@ -99,6 +99,57 @@ namespace IXVOTEC.TELVOZO.GAPCommon
             get { return m_ClientSubSystemID; }
         }
 
+        #region 订阅服务端事件用的方法
+        //客户端以下面三个方法订阅服务端事件：方法声明在GAPCommon中，服务端不必装载客户端程序集，
+        //客户端重写对应的受保护方法处理通知
+
+        /// <summary>
+        /// 订阅OnServerSdeMapUpDate
+        /// </summary>
+        public void ServerSdeMapUpDateCallback(object sender, GAPCommonEventArgs e)
+        {
+            OnServerSdeMapUpDate(sender, e);
+        }
+
+        /// <summary>
+        /// 订阅OnGAPGasValueForecastFinished
+        /// </summary>
+        public void GAPGasValueForecastFinishedCallback(object sender, GAPCommonEventArgs e, PointGasValueForecastInitInfo pPointGasValueForecastInitInfo, double GasValue)
+        {
+            OnGAPGasValueForecastFinished(sender, e, pPointGasValueForecastInitInfo, GasValue);
+        }
+
+        /// <summary>
+        /// 订阅OnNotifyClientServerWillShutdown
+        /// </summary>
+        public void NotifyClientServerWillShutdownCallback(object sender)
+        {
+            OnNotifyClientServerWillShutdown(sender);
+        }
+
+        /// <summary>
+        /// 服务器数据更新后
+        /// </summary>
+        protected virtual void OnServerSdeMapUpDate(object sender, GAPCommonEventArgs e)
+        {
+        }
+
+        /// <summary>
+        /// 单点瓦斯指标预测完毕后
+        /// </summary>
+        protected virtual void OnGAPGasValueForecastFinished(object sender, GAPCommonEventArgs e, PointGasValueForecastInitInfo pPointGasValueForecastInitInfo, double GasValue)
+        {
+        }
+
+        /// <summary>
+        /// 服务即将关闭时
+        /// </summary>
+        protected virtual void OnNotifyClientServerWillShutdown(object sender)
+        {
+        }
+
+        #endregion
+
         /// <summary>
         /// 监听器在客户端退出前一直存在
         /// </summary>
