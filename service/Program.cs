@@ -8,6 +8,7 @@ using System.Runtime.Serialization.Formatters;
 using System.Threading;
 using Mono.Unix;
 using Mono.Unix.Native;
+using IXVOTEC.TELVOZO.GAPCommon;
 using IXVOTEC.TELVOZO.GAPServer;
 using IXVOTEC.TELVOZO.ServerCommon;
 
@@ -36,7 +37,7 @@ namespace IXVOTEC.TELVOZO.GAPService
             pChannelProperties["port"] = Port;
             TcpChannel pChannel = new TcpChannel(pChannelProperties, pClientProvider, pServerProvider);
             ChannelServices.RegisterChannel(pChannel, false);
-            RemotingServices.Marshal(pGAPServer, pGAPServer.GAPServiceName);
+            RemotingServices.Marshal(pGAPServer, pGAPServer.GAPServiceName, typeof(IGAPServer));
 
             Console.WriteLine("{0} listening on tcp://localhost:{1}/{2} (group {3}, mine {4}); Ctrl+C, SIGTERM or end of input stops it",
                 pGAPServer.GAPServiceName, Port, pGAPServer.GAPServiceName, GroupCode, MineCode);

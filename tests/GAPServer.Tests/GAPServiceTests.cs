@@ -17,7 +17,7 @@ namespace IXVOTEC.TELVOZO.GAPServer.Tests
     public class GAPServiceTests
     {
         [Fact]
-        public void GAPService_PublishesTheServerAndNotifiesClientsWhenItsInputEnds()
+        public void GAPService_PushesEventsToAClientWhoseAssemblyItCannotLoad()
         {
             //客户端通道：端口0，接收服务端回调
             BinaryServerFormatterSinkProvider pServerProvider = new BinaryServerFormatterSinkProvider();
@@ -28,8 +28,10 @@ namespace IXVOTEC.TELVOZO.GAPServer.Tests
             TcpChannel pChannel = new TcpChannel(pProperties, new BinaryClientFormatterSinkProvider(), pServerProvider);
             ChannelServices.RegisterChannel(pChannel, false);
 
+            //像README那样从服务程序自己的输出目录启动：那里没有本测试程序集
             ProcessStartInfo pStartInfo = new ProcessStartInfo("mono", "GAPService.exe");
-            pStartInfo.WorkingDirectory = AppDomain.CurrentDomain.BaseDirectory;
+            pStartInfo.WorkingDirectory = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory,
+                "../../../../../service/bin/Debug/net48"));
             pStartInfo.UseShellExecute = false;
             pStartInfo.RedirectStandardInput = true;
             pStartInfo.RedirectStandardOutput = true;
@@ -42,13 +44,18 @@ namespace IXVOTEC.TELVOZO.GAPServer.Tests
                     "tcp://localhost:" + ConfigurationManager.AppSettings["GAPServerPort"] + "/GAPServer");
                 TestListener pListener = new TestListener("job1");
                 pServer.OnServerSdeMapUpDate += pListener.ServerSdeMapUpDateCallback;
+                pServer.OnGAPGasValueForecastFinished += pListener.GAPGasValueForecastFinishedCallback;
                 pServer.OnNotifyClientServerWillShutdown += pListener.NotifyClientServerWillShutdownCallback;
 
                 Assert.Equal("TLZ01", pServer.MineCode);
-                Assert.Equal("job1", Assert.Single(pServer.OnlineClientInfo).UserLoginID);
-                //服务程序从数据库装载了地图
-                Assert.Equal(0.80, pServer.ForecastPointGasValue(SampleMine.PointInfo(700, 300, 1, EnumGasValueType.GasPressure,
-                    EnumGasValueForecastMethod.IsoLineMoveHeightAffect, EnumGAPGasValueForecastState.OriginalCoalBed), "TLZ01", "job1"), 6);
+                Assert.Same(pListener, Assert.Single(pServer.OnlineClientInfo));
+                //服务程序从数据库装载了地图，预测值推送给了监听器
+                Assert.True(pServer.ForecastPointGasValue(SampleMine.PointInfo(700, 300, 1, EnumGasValueType.GasPressure,
+                    EnumGasValueForecastMethod.IsoLineMoveHeightAffect, EnumGAPGasValueForecastState.OriginalCoalBed), pListener));
+                Assert.True(pListener.ForecastFinished.WaitOne(20000));
+                Assert.Equal(0.80, pListener.ForecastValue, 6);
+                //服务对象以IGAPServer发布：客户端不必装载GAPServerObject所引用的ESRI程序集
+                Assert.False(pListener.Sender is GAPServerObject);
 
                 pService.StandardInput.Close();
 
