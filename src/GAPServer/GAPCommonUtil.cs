@@ -75,6 +75,7 @@ namespace IXVOTEC.TELVOZO.GAPServer
             }
             catch (Exception e)
             {
+                throw;
             }
         }
         /// <summary>

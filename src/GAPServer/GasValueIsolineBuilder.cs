@@ -98,6 +98,8 @@ namespace IXVOTEC.TELVOZO.GAPServer
                        ZipClassName.GetLayerFullName(EnumLayerName.GAS_Geosphere_emission_Isoline, LayerFullName, EnumGeometryType.POLYLINE));
                     break;
                 default://瓦斯压力
+                    m_pIsoLineFeatureLayer = MapLayerManagerLib.MapLayerAOUtil.FindFeatureLayerByNameFromMap(pMap,
+                       ZipClassName.GetLayerFullName(EnumLayerName.GasPressureIsoline, LayerFullName, EnumGeometryType.POLYLINE));
                     break;
             }
         }
@@ -176,15 +178,28 @@ namespace IXVOTEC.TELVOZO.GAPServer
                 if (IsSaveToFeatureLayer)
                 {
                     IWorkspaceEdit pCurWorkspaceEdit = ServerCommon.ServerMapEntity.Instance.CurWorkSpace as IWorkspaceEdit;
-                    if (!pCurWorkspaceEdit.IsBeingEdited())
+                    bool IsStartEditing = !pCurWorkspaceEdit.IsBeingEdited();//只结束本方法开始的编辑
+                    if (IsStartEditing)
                     {
                         pCurWorkspaceEdit.StartEditing(false);
                         pCurWorkspaceEdit.StartEditOperation();
                     }
-                    string Filter = "USERID='" + (m_UserLoginID ?? "").Replace("'", "''") + "'";
-                    GAPCommonUtil.DeleteFeatuerFormFeatureClassByFilter(m_pIsoLineFeatureLayer, Filter);
-                    SaveIsoLineToFeatureLayer(slistIsoLineRsltInfo);
-                    if (pCurWorkspaceEdit.IsBeingEdited())
+                    try
+                    {
+                        string Filter = "USERID='" + (m_UserLoginID ?? "").Replace("'", "''") + "'";
+                        GAPCommonUtil.DeleteFeatuerFormFeatureClassByFilter(m_pIsoLineFeatureLayer, Filter);
+                        SaveIsoLineToFeatureLayer(slistIsoLineRsltInfo);
+                    }
+                    catch
+                    {
+                        if (IsStartEditing)//出错时放弃本次编辑
+                        {
+                            pCurWorkspaceEdit.AbortEditOperation();
+                            pCurWorkspaceEdit.StopEditing(false);
+                        }
+                        throw;
+                    }
+                    if (IsStartEditing)
                     {
                         pCurWorkspaceEdit.StopEditOperation();
                         ServerCommon.ServerMapEntity.Instance.PostVersion();
@@ -229,16 +244,29 @@ namespace IXVOTEC.TELVOZO.GAPServer
                 if (IsSaveToFeatureLayer)
                 {
                     IWorkspaceEdit pCurWorkspaceEdit = ServerCommon.ServerMapEntity.Instance.CurWorkSpace as IWorkspaceEdit;
-                    if (!pCurWorkspaceEdit.IsBeingEdited())
+                    bool IsStartEditing = !pCurWorkspaceEdit.IsBeingEdited();//只结束本方法开始的编辑
+                    if (IsStartEditing)
                     {
                         pCurWorkspaceEdit.StartEditing(false);
                         pCurWorkspaceEdit.StartEditOperation();
                     }
-                    string Filter = "USERID='" + (m_UserLoginID ?? "").Replace("'", "''") + "'";
-                    GAPCommonUtil.DeleteFeatuerFormFeatureClassByFilter(m_pIsoLineFeatureLayer, Filter);
-                    SaveIsoLineToFeatureLayer(slistIsoLineRsltInfo);
+                    try
+                    {
+                        string Filter = "USERID='" + (m_UserLoginID ?? "").Replace("'", "''") + "'";
+                        GAPCommonUtil.DeleteFeatuerFormFeatureClassByFilter(m_pIsoLineFeatureLayer, Filter);
+                        SaveIsoLineToFeatureLayer(slistIsoLineRsltInfo);
+                    }
+                    catch
+                    {
+                        if (IsStartEditing)//出错时放弃本次编辑
+                        {
+                            pCurWorkspaceEdit.AbortEditOperation();
+                            pCurWorkspaceEdit.StopEditing(false);
+                        }
+                        throw;
+                    }
 
-                    if (pCurWorkspaceEdit.IsBeingEdited())
+                    if (IsStartEditing)
                     {
                         pCurWorkspaceEdit.StopEditOperation();
                         ServerCommon.ServerMapEntity.Instance.PostVersion();
@@ -388,6 +416,7 @@ namespace IXVOTEC.TELVOZO.GAPServer
 
             //建立格网节点瓦斯预测数据二维数组
             ISpatialFilter pSpatialFilter = new SpatialFilterClass();
+            pSpatialFilter.Geometry = pAreaFeature.ShapeCopy;
             pSpatialFilter.SpatialRel = esriSpatialRelEnum.esriSpatialRelIntersects;//与目标要素有部分相交关系
             IArray pArrayRelatedGeoCells = new ESRI.ArcGIS.esriSystem.ArrayClass();//当前自然块的相关自然块要素集合
             IFeatureCursor pFeatureCursorSpatialFilter = m_pGeoCellFeatureLayer.FeatureClass.Search(pSpatialFilter, false);

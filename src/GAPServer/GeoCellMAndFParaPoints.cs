@@ -140,6 +140,7 @@ namespace IXVOTEC.TELVOZO.GAPServer
             {
                 m_FPPointDepth = new double[index];
                 m_FPPointP = new double[index];
+                m_FPPointM = new double[index + 1];
 
                 index = 0;
                 for (int i = 0; i < m_KeyPoints.Count; i++)

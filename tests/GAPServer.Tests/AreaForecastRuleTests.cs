@@ -65,6 +65,19 @@ namespace IXVOTEC.TELVOZO.GAPServer.Tests
         }
 
         [Fact]
+        public void DoIsoLineFill_ByDepth_ClassifiesEachGeoCellByItsOwnNodes()
+        {
+            Assert.True(SampleMine.NewServer().DoIsoLineFill(new IsoLineFillInitInfo(600, 600, EnumFillRangeType.LessThan, EnumFillValueType.Depth,
+                EnumGasValueForecastMethod.DepthRegression, EnumGAPGasValueForecastState.OriginalCoalBed, SampleMine.CoalSeamCode, false),
+                new TestListener("fillDepth")));
+
+            //1号单元埋深400~720m，多数节点浅于600m；2号单元埋深620m以上
+            List<object[]> lstPieces = SampleMine.Rows("SELECT ISFILLED, SHAPE FROM GAP_ISOLINEFILL_3 WHERE USERID='fillDepth'");
+            Assert.Equal(new object[] { 1, 0 }, new[] { new Point(500, 500), new Point(1500, 500) }
+                .Select(p => lstPieces.Single(r => m_pWktReader.Read((string)r[1]).Contains(p))[0]).ToArray());
+        }
+
+        [Fact]
         public void DoIsoLineFill_WithClassification_NumbersEveryPiece()
         {
             Assert.True(Fill("fillClass", 0.6, 0.74, EnumFillRangeType.Between, true));

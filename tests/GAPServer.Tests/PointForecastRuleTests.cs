@@ -10,7 +10,8 @@ using IXVOTEC.TELVOZO.ServerCommon;
 namespace IXVOTEC.TELVOZO.GAPServer.Tests
 {
     /// <summary>
-    /// 由样例煤层复制出的测试煤层：N0无测点，N1一个单元一个测点，N2两个单元、测点都在1号单元
+    /// 由样例煤层复制出的测试煤层：N0无测点，N1一个单元一个测点，N2两个单元、测点都在1号单元，
+    /// N3在井田北侧加一个无测点的3号单元和一条关键点落在1、3号单元交界上的断层F3
     /// </summary>
     public class TestSeams : IDisposable
     {
@@ -21,6 +22,10 @@ namespace IXVOTEC.TELVOZO.GAPServer.Tests
             CreateSeam("N0", "TRUE", "FALSE");
             CreateSeam("N1", "OBJECTID=1", "CH4PRESSURE=0.6");
             CreateSeam("N2", "TRUE", "CH4PRESSURE IN (0.6, 0.8)");
+            CreateSeam("N3", "TRUE", "TRUE");
+            SampleMine.Execute("UPDATE GAP_MINEBORDER_N3 SET SHAPE='POLYGON((0 0,0 1200,2000 1200,2000 0,0 0))';"
+                + " INSERT INTO GAP_GEOCELL_N3 (OBJECTID, SHAPE, NAME) VALUES (3, 'POLYGON((0 1000,0 1200,2000 1200,2000 1000,0 1000))', '3号地质单元');"
+                + " INSERT INTO GAP_TECTONIC_N3 (OBJECTID, SHAPE, NAME, FDirect, Fall, TYPE) VALUES (3, 'LINESTRING (500 1000,1500 1100)', 'F3', 0, 20, 1)");
             ServerMapEntity.Instance.ReloadSdeMapLayer();
         }
 
@@ -38,7 +43,7 @@ namespace IXVOTEC.TELVOZO.GAPServer.Tests
 
         public void Dispose()
         {
-            foreach (string strSeam in new[] { "N0", "N1", "N2" })
+            foreach (string strSeam in new[] { "N0", "N1", "N2", "N3" })
             {
                 foreach (string strLayer in m_Layers) SampleMine.Execute("DROP TABLE " + strLayer + "_" + strSeam);
                 SampleMine.Execute("DELETE FROM RASTER_DATASET WHERE NAME='GAP_COALSEAM_TS_" + strSeam + "'");
@@ -104,6 +109,7 @@ namespace IXVOTEC.TELVOZO.GAPServer.Tests
         [InlineData("N1", 700, 300, 1, 0.6 + (584 - 516) * M0)]           //一个单元一个测点
         [InlineData("N2", 1300, 500, 2, 0.8 + (736 - 584) * M1)]          //测点都在同一单元：全煤层用这一条曲线
         [InlineData("3", 1300, 500, 2, 1.3)]                              //测点在不同单元：用所在单元的测点
+        [InlineData("N3", 1000, 1100, 3, 0.8 + 26 * M1 + (0.6 + 26 * M1) / 3)] //无测点的单元：由F3的两个关键点（埋深610、840）外推
         public void ForecastPointGasValue_UsesTheCurveThatTheTestPointSituationCallsFor(string CoalSeamCode, double x, double y, int GeoCellOID, double GasP)
         {
             PointGasValueForecastInitInfo pInfo = SampleMine.PointInfo(x, y, GeoCellOID, EnumGasValueType.GasPressure,

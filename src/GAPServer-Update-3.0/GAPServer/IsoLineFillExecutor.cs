@@ -144,15 +144,28 @@ namespace IXVOTEC.TELVOZO.GAPServer
             if (IsSaveToFeatureLayer == true)
             {
                 IWorkspaceEdit pWorkspaceEdit = ServerMapEntity.Instance.CurWorkSpace as IWorkspaceEdit;
-                if (!pWorkspaceEdit.IsBeingEdited())
+                bool IsStartEditing = !pWorkspaceEdit.IsBeingEdited();//只结束本方法开始的编辑
+                if (IsStartEditing)
                 {
                     pWorkspaceEdit.StartEditing(false);
                     pWorkspaceEdit.StartEditOperation();
                 }
-                string strFilter = "USERID='" + (m_UserLoginID ?? "").Replace("'", "''") + "'";
-                GAPCommonUtil.DeleteFeatuerFormFeatureClassByFilter(m_pIsoLineFillFeatureLayer, strFilter);//根据用户删除数据
-                SaveIsoLineFillResultToFeatureLayer(pListIsoLineFillResultInfo);
-                if (pWorkspaceEdit.IsBeingEdited())
+                try
+                {
+                    string strFilter = "USERID='" + (m_UserLoginID ?? "").Replace("'", "''") + "'";
+                    GAPCommonUtil.DeleteFeatuerFormFeatureClassByFilter(m_pIsoLineFillFeatureLayer, strFilter);//根据用户删除数据
+                    SaveIsoLineFillResultToFeatureLayer(pListIsoLineFillResultInfo);
+                }
+                catch
+                {
+                    if (IsStartEditing)//出错时放弃本次编辑
+                    {
+                        pWorkspaceEdit.AbortEditOperation();
+                        pWorkspaceEdit.StopEditing(false);
+                    }
+                    throw;
+                }
+                if (IsStartEditing)
                 {
                     pWorkspaceEdit.StopEditOperation();
                     ServerMapEntity.Instance.PostVersion();
@@ -386,6 +399,7 @@ namespace IXVOTEC.TELVOZO.GAPServer
                     }
                     catch (Exception)
                     {
+                        pTempNewPolygonArray.Add(pTempPolygon);//切割失败时保留未切割的多边形
                     }
                 }
                 pTempPolygonArray = pTempNewPolygonArray;
@@ -629,7 +643,7 @@ namespace IXVOTEC.TELVOZO.GAPServer
                     pDicTrueValue.Add(pTempPolygon as IPolygon, 0);
                     pDicFalseValue.Add(pTempPolygon as IPolygon, 0);
                 }
-                if (m_pGasValueIsolineBuilder.GridDataNodeValueInfoArray == null || IsForceCreateDepthIsoline)
+                if (m_pGasValueIsolineBuilder.GridDataNodeValueInfoArray == null || IsForceCreateDepthIsoline || m_pIsoLineFillInitInfo.FillValueType == EnumFillValueType.Depth)
                 {
                     m_pGasValueIsolineBuilder.CreateGridDataNodeValueInfo(pGeoCellFeature);
                 }

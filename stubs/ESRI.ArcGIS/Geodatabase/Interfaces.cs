@@ -97,6 +97,7 @@ namespace ESRI.ArcGIS.Geodatabase
         void StartEditing(bool withUndoRedo);
         void StartEditOperation();
         void StopEditOperation();
+        void AbortEditOperation();
         void StopEditing(bool saveEdits);
     }
 

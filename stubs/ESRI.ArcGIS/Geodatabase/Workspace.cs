@@ -100,11 +100,12 @@ namespace ESRI.ArcGIS.Geodatabase
             }
         }
 
-        // 编辑会话：写操作都是立即提交的，这里只记状态。StopEditing(false) 不能撤销已写的数据。
+        // 编辑会话：写操作都是立即提交的，这里只记状态。AbortEditOperation、StopEditing(false) 不能撤销已写的数据。
         public bool IsBeingEdited() { return m_Editing; }
         public void StartEditing(bool withUndoRedo) { m_Editing = true; }
         public void StartEditOperation() { }
         public void StopEditOperation() { }
+        public void AbortEditOperation() { }
         public void StopEditing(bool saveEdits) { m_Editing = false; }
     }
 }
