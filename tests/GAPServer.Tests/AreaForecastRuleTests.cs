@@ -3,7 +3,9 @@ using System.Linq;
 using NetTopologySuite.Geometries;
 using NetTopologySuite.IO;
 using Xunit;
+using ESRI.ArcGIS.Geodatabase;
 using IXVOTEC.TELVOZO.GAPCommon;
+using IXVOTEC.TELVOZO.ServerCommon;
 
 namespace IXVOTEC.TELVOZO.GAPServer.Tests
 {
@@ -105,6 +107,57 @@ namespace IXVOTEC.TELVOZO.GAPServer.Tests
             List<object[]> lstZones = SampleMine.Rows("SELECT DNGGRADE, SHAPE FROM GAP_AREADNGRESULT_3 WHERE TSTPERSON='dngLevel0'");
             Assert.Equal(new object[] { 1, 2 }, lstZones.Select(r => r[0]).Distinct().OrderBy(v => v).ToArray());
             Assert.Equal(2, lstZones.First(r => m_pWktReader.Read((string)r[1]).Contains(new Point(1600, 500)))[0]);
+        }
+
+        [Fact]
+        public void DoAreaDangerForecast_MarksTheZonesAlongFissuresAndFaults()
+        {
+            AreaDangerForecastInitInfo pInfo = new AreaDangerForecastInitInfo();
+            pInfo.CoalSeamCode = SampleMine.CoalSeamCode;
+            //一条落差为空的裂隙带，一条终点高于起点、近突出点的折线裂隙带
+            SampleMine.Execute("INSERT INTO GAP_TECTONIC_3 (SHAPE, NAME, FDirect, Fall, TYPE) VALUES"
+                + " ('LINESTRING (100 100,150 300)', 'L1', 1, NULL, 1), ('LINESTRING (1000 520,700 600,600 800)', 'L2', 1, 20, 1)");
+            try
+            {
+                Assert.True(SampleMine.NewServer().DoAreaDangerForecast(pInfo, new TestListener("geology")));
+            }
+            finally
+            {
+                SampleMine.Execute("DELETE FROM GAP_TECTONIC_3 WHERE NAME IN ('L1', 'L2')");
+            }
+
+            //浅部（埋深不到672.5m）只有构造带是严重突出危险区：F2两侧，L2沿末段延到井田边界
+            List<object[]> lstZones = SampleMine.Rows("SELECT DNGGRADE, SHAPE FROM GAP_AREADNGRESULT_3 WHERE TSTPERSON='geology'");
+            Assert.Equal(new object[] { 3, 3, 1 }, new[] { new Point(400, 850), new Point(525, 950), new Point(200, 200) }
+                .Select(p => lstZones.First(r => m_pWktReader.Read((string)r[1]).Contains(p))[0]).ToArray());
+        }
+
+        [Fact]
+        public void AreaJobs_InsideAnOpenEditSession_LeaveItOpen()
+        {
+            GAPServerObject pServer = SampleMine.NewServer();
+            TestListener pListener = new TestListener("editing");
+            IsoLineBuildInitInfo pIsolineInfo = new IsoLineBuildInitInfo(0.5, 1.5, 0.25, EnumGasValueType.GasPressure,
+                EnumGasValueForecastMethod.IsoLineMoveHeightAffect, EnumGAPGasValueForecastState.OriginalCoalBed, SampleMine.CoalSeamCode, false);
+            pIsolineInfo.GeoCellOID = 1;
+            AreaDangerForecastInitInfo pDangerInfo = new AreaDangerForecastInitInfo();
+            pDangerInfo.CoalSeamCode = SampleMine.CoalSeamCode;
+            IWorkspaceEdit pWorkspaceEdit = ServerMapEntity.Instance.CurWorkSpace as IWorkspaceEdit;
+            pWorkspaceEdit.StartEditing(false);
+            try
+            {
+                Assert.True(pServer.CreateGasValueIsoline(pIsolineInfo, pListener));
+                Assert.True(pWorkspaceEdit.IsBeingEdited());
+                Assert.True(pServer.DoIsoLineFill(new IsoLineFillInitInfo(0.74, 0.74, EnumFillRangeType.LessThan, EnumFillValueType.GasPressure,
+                    EnumGasValueForecastMethod.IsoLineMoveHeightAffect, EnumGAPGasValueForecastState.OriginalCoalBed, SampleMine.CoalSeamCode, false), pListener));
+                Assert.True(pWorkspaceEdit.IsBeingEdited());
+                Assert.True(pServer.DoAreaDangerForecast(pDangerInfo, pListener));
+                Assert.True(pWorkspaceEdit.IsBeingEdited());
+            }
+            finally
+            {
+                pWorkspaceEdit.StopEditing(true);
+            }
         }
 
         [Fact]

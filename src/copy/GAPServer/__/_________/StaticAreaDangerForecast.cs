@@ -87,7 +87,7 @@ namespace IXVOTEC.TELVOZO.GAPServer
             }
             catch (System.Exception)
             {
-
+                throw;
             }
         }
 
@@ -302,63 +302,74 @@ namespace IXVOTEC.TELVOZO.GAPServer
 
 
             IWorkspaceEdit pWorkspaceEdit = ServerMapEntity.Instance.CurWorkSpace as IWorkspaceEdit;
-            if (!pWorkspaceEdit.IsBeingEdited())
+            bool IsStartEditing = !pWorkspaceEdit.IsBeingEdited();//只结束本方法开始的编辑
+            if (IsStartEditing)
             {
                 pWorkspaceEdit.StartEditing(false);
                 pWorkspaceEdit.StartEditOperation();
             }
-
-            string strW = "TSTPERSON='" + this.m_UserLoginID + "'";
-            GAPCommonUtil.DeleteFeatuerFormFeatureClassByFilter(m_pAreaDngResultFeatureLayer, strW);
-
-            IRgbColor pRgbColor = new RgbColor();
-            pRgbColor.Red = 255; pRgbColor.Green = 0; pRgbColor.Blue = 0;
-            ISimpleFillSymbol pSevereFillSymbol = new SimpleFillSymbol();
-            pSevereFillSymbol.Color = pRgbColor ;
-            pRgbColor.Red = 0; pRgbColor.Green = 255; pRgbColor.Blue = 0;
-            ISimpleFillSymbol pNormalFillSymbol = new SimpleFillSymbol();
-            pNormalFillSymbol.Color = pRgbColor;
-            pRgbColor.Red = 0; pRgbColor.Green = 0; pRgbColor.Blue = 255;
-            ISimpleFillSymbol pThresholdFillSymbol = new SimpleFillSymbol();
-            pThresholdFillSymbol.Color = pRgbColor;
-
-            for (int i = 0; i < pResultPolygonList.Count; i++)
+            try
             {
-                IFeature pFeature = m_pAreaDngResultFeatureLayer.FeatureClass.CreateFeature();
-                pFeature.set_Value(pFeature.Fields.FindField("TSTPERSON"), m_UserLoginID);
-                if (pResultPolygonList[i].AreaDangerGrade == 0)
-                {
+                string strW = "TSTPERSON='" + (this.m_UserLoginID ?? "").Replace("'", "''") + "'";
+                GAPCommonUtil.DeleteFeatuerFormFeatureClassByFilter(m_pAreaDngResultFeatureLayer, strW);
 
-                    MapLayerAOUtil.DrawGraphic(this.m_pMap as IActiveView, pResultPolygonList[i].AreaPolygon as IGeometry);
-                    pFeature.set_Value(pFeature.Fields.FindField("DNGGRADE"), 0);
-                    pFeature.set_Value(pFeature.Fields.FindField("NAME"), "非突出危险区");
-                    pFeature.Shape = pResultPolygonList[i].AreaPolygon as IGeometry;
-                }
-                else if (pResultPolygonList[i].AreaDangerGrade == 1)
+                IRgbColor pRgbColor = new RgbColor();
+                pRgbColor.Red = 255; pRgbColor.Green = 0; pRgbColor.Blue = 0;
+                ISimpleFillSymbol pSevereFillSymbol = new SimpleFillSymbol();
+                pSevereFillSymbol.Color = pRgbColor ;
+                pRgbColor.Red = 0; pRgbColor.Green = 255; pRgbColor.Blue = 0;
+                ISimpleFillSymbol pNormalFillSymbol = new SimpleFillSymbol();
+                pNormalFillSymbol.Color = pRgbColor;
+                pRgbColor.Red = 0; pRgbColor.Green = 0; pRgbColor.Blue = 255;
+                ISimpleFillSymbol pThresholdFillSymbol = new SimpleFillSymbol();
+                pThresholdFillSymbol.Color = pRgbColor;
+
+                for (int i = 0; i < pResultPolygonList.Count; i++)
                 {
-                    MapLayerAOUtil.DrawGraphic(this.m_pMap as IActiveView, pResultPolygonList[i].AreaPolygon as IGeometry, pThresholdFillSymbol as ISymbol);
-                    pFeature.set_Value(pFeature.Fields.FindField("DNGGRADE"), 1);
-                    pFeature.set_Value(pFeature.Fields.FindField("NAME"), "突出威胁区");
-                    pFeature.Shape = pResultPolygonList[i].AreaPolygon as IGeometry;
+                    IFeature pFeature = m_pAreaDngResultFeatureLayer.FeatureClass.CreateFeature();
+                    pFeature.set_Value(pFeature.Fields.FindField("TSTPERSON"), m_UserLoginID);
+                    if (pResultPolygonList[i].AreaDangerGrade == 0)
+                    {
+
+                        MapLayerAOUtil.DrawGraphic(this.m_pMap as IActiveView, pResultPolygonList[i].AreaPolygon as IGeometry);
+                        pFeature.set_Value(pFeature.Fields.FindField("DNGGRADE"), 0);
+                        pFeature.set_Value(pFeature.Fields.FindField("NAME"), "非突出危险区");
+                        pFeature.Shape = pResultPolygonList[i].AreaPolygon as IGeometry;
+                    }
+                    else if (pResultPolygonList[i].AreaDangerGrade == 1)
+                    {
+                        MapLayerAOUtil.DrawGraphic(this.m_pMap as IActiveView, pResultPolygonList[i].AreaPolygon as IGeometry, pThresholdFillSymbol as ISymbol);
+                        pFeature.set_Value(pFeature.Fields.FindField("DNGGRADE"), 1);
+                        pFeature.set_Value(pFeature.Fields.FindField("NAME"), "突出威胁区");
+                        pFeature.Shape = pResultPolygonList[i].AreaPolygon as IGeometry;
+                    }
+                    else if (pResultPolygonList[i].AreaDangerGrade == 2)
+                    {
+                        MapLayerAOUtil.DrawGraphic(this.m_pMap as IActiveView, pResultPolygonList[i].AreaPolygon as IGeometry, pNormalFillSymbol as ISymbol);
+                        pFeature.set_Value(pFeature.Fields.FindField("DNGGRADE"), 2);
+                        pFeature.set_Value(pFeature.Fields.FindField("NAME"), "一般突出危险区");
+                        pFeature.Shape = pResultPolygonList[i].AreaPolygon as IGeometry;
+                    }
+                    else if (pResultPolygonList[i].AreaDangerGrade == 3)
+                    {
+                        MapLayerAOUtil.DrawGraphic(this.m_pMap as IActiveView, pResultPolygonList[i].AreaPolygon as IGeometry, pSevereFillSymbol as ISymbol);
+                        pFeature.set_Value(pFeature.Fields.FindField("DNGGRADE"), 3);
+                        pFeature.set_Value(pFeature.Fields.FindField("NAME"), "严重突出危险区");
+                        pFeature.Shape = pResultPolygonList[i].AreaPolygon as IGeometry;
+                    }
+                    pFeature.Store();
                 }
-                else if (pResultPolygonList[i].AreaDangerGrade == 2)
-                {
-                    MapLayerAOUtil.DrawGraphic(this.m_pMap as IActiveView, pResultPolygonList[i].AreaPolygon as IGeometry, pNormalFillSymbol as ISymbol);
-                    pFeature.set_Value(pFeature.Fields.FindField("DNGGRADE"), 2);
-                    pFeature.set_Value(pFeature.Fields.FindField("NAME"), "一般突出危险区");
-                    pFeature.Shape = pResultPolygonList[i].AreaPolygon as IGeometry;
-                }
-                else if (pResultPolygonList[i].AreaDangerGrade == 3)
-                {
-                    MapLayerAOUtil.DrawGraphic(this.m_pMap as IActiveView, pResultPolygonList[i].AreaPolygon as IGeometry, pSevereFillSymbol as ISymbol);
-                    pFeature.set_Value(pFeature.Fields.FindField("DNGGRADE"), 3);
-                    pFeature.set_Value(pFeature.Fields.FindField("NAME"), "严重突出危险区");
-                    pFeature.Shape = pResultPolygonList[i].AreaPolygon as IGeometry;
-                }
-                pFeature.Store();
             }
-
-            if (pWorkspaceEdit.IsBeingEdited())
+            catch
+            {
+                if (IsStartEditing)//出错时放弃本次编辑
+                {
+                    pWorkspaceEdit.AbortEditOperation();
+                    pWorkspaceEdit.StopEditing(false);
+                }
+                throw;
+            }
+            if (IsStartEditing)
             {
                 pWorkspaceEdit.StopEditOperation();
                 ServerMapEntity.Instance.PostVersion();
@@ -846,7 +857,7 @@ namespace IXVOTEC.TELVOZO.GAPServer
                                 IPoint pHighPoint3 = pPolyline.ToPoint;
 
                                 IPointCollection ppc = pPolyline as IPointCollection;
-                                double dblk = (ppc.get_Point(0).Y - ppc.get_Point(1).Y) / (ppc.get_Point(0).X - ppc.get_Point(1).X);//斜率
+                                double dblk = (ppc.get_Point(ppc.PointCount - 1).Y - ppc.get_Point(ppc.PointCount - 2).Y) / (ppc.get_Point(ppc.PointCount - 1).X - ppc.get_Point(ppc.PointCount - 2).X);//斜率（终点所在的末段）
                                 double dblb = pHighPoint3.Y - dblk * pHighPoint3.X;//截距
                                 double x1 = ((pMingBorderEnvelope.YMax - dblb) / dblk);
                                 double y1 = pMingBorderEnvelope.YMax;
@@ -856,7 +867,7 @@ namespace IXVOTEC.TELVOZO.GAPServer
 
                                 IPoint pLowPoint3 = pPolyline.FromPoint;
 
-                                double dblk2 = (ppc.get_Point(ppc.PointCount - 1).Y - ppc.get_Point(ppc.PointCount - 2).Y) / (ppc.get_Point(ppc.PointCount - 1).X - ppc.get_Point(ppc.PointCount - 2).X);//斜率
+                                double dblk2 = (ppc.get_Point(0).Y - ppc.get_Point(1).Y) / (ppc.get_Point(0).X - ppc.get_Point(1).X);//斜率（起点所在的首段）
                                 double dblb2 = pLowPoint3.Y - dblk2 * pLowPoint3.X;//截距
                                 double x2 = ((pMingBorderEnvelope.YMin - dblb2) / dblk2);
                                 double y2 = pMingBorderEnvelope.YMin;
@@ -889,7 +900,7 @@ namespace IXVOTEC.TELVOZO.GAPServer
                         else
                         {
                             //断层落差的威胁
-                            if (pFeature.get_Value(pFeature.Fields.FindField("Fall")) != null)
+                            if (!System.Convert.IsDBNull(pFeature.get_Value(pFeature.Fields.FindField("Fall"))))
                             {
                                 double dblFall = System.Convert.ToDouble(pFeature.get_Value(pFeature.Fields.FindField("Fall")));
                                 double dblBuffer = 0;
@@ -961,7 +972,7 @@ namespace IXVOTEC.TELVOZO.GAPServer
             }
             catch (Exception)
             {
-                return new List<StaticAreaDangerFResultInfo>();
+                throw;
             }
 
         }
