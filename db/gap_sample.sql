@@ -255,7 +255,10 @@ CREATE TABLE GAP_BLOCK_3 (
     SHAPE    text,
     CH4A     double precision,
     CH4B     double precision,
-    WATERPER double precision
+    WATERPER double precision,
+    AAD      double precision,
+    F        double precision,
+    ARD      double precision
 );
 -- 地质单元与构造的关系（Relation 为 enumGAPTectonicToGeoCellRelation）
 CREATE TABLE GAP_GEOCELL_TECTONIC_REL (

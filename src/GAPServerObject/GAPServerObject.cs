@@ -244,7 +244,12 @@ namespace IXVOTEC.TELVOZO.GAPServer
                             {
                                 GAPListenerBase l = del.Target as GAPListenerBase;
                                 if (l.ClientName.ToUpper() == pGAPListenerBase.ClientName.ToUpper() || l.ClientIP.ToUpper() == pGAPListenerBase.ClientIP.ToUpper())
-                                    d.BeginInvoke(this, pGAPCommonEventArgs, pPointGasValueForecastInitInfo, dbGasValue, null, null);
+                                    d.BeginInvoke(this, pGAPCommonEventArgs, pPointGasValueForecastInitInfo, dbGasValue, delegate(IAsyncResult ar)
+                                    {
+                                        /* 异步调用的失败在EndInvoke时才抛出：此代理对象不好用，从回调代理中去除 */
+                                        try { d.EndInvoke(ar); }
+                                        catch (Exception) { OnGAPGasValueForecastFinished -= d; }
+                                    }, null);
                             }
                         }
                         catch(Exception)
@@ -481,7 +486,12 @@ namespace IXVOTEC.TELVOZO.GAPServer
                     {
                         if (del.Target is GAPListenerBase)
                         {
-                            d.BeginInvoke(this, Args, null, null);
+                            d.BeginInvoke(this, Args, delegate(IAsyncResult ar)
+                            {
+                                /* 异步调用的失败在EndInvoke时才抛出：此代理对象不好用，从回调代理中去除 */
+                                try { d.EndInvoke(ar); }
+                                catch (Exception) { OnServerSdeMapUpDate -= d; }
+                            }, null);
                         }
                     }
                     catch (Exception)

@@ -58,7 +58,10 @@ namespace IXVOTEC.TELVOZO.GAPServer
                     return false;
                 }
 
-                pFeatureCursor = pGeoDataLayer.Search(null, false);
+                pSpatialFilter = new SpatialFilterClass();
+                pSpatialFilter.Geometry = pSGeoCellFeat.ShapeCopy;
+                pSpatialFilter.SpatialRel = esriSpatialRelEnum.esriSpatialRelIntersects;//与地质单元相交的块段
+                pFeatureCursor = pGeoDataLayer.Search(pSpatialFilter, false);
                 pFeature = pFeatureCursor.NextFeature();
 
                 while (pFeature != null)
@@ -100,7 +103,7 @@ namespace IXVOTEC.TELVOZO.GAPServer
                     }
 
                     ///获得方程参数AAD
-                    nFieldIndex = pFeature.Fields.FindField("WATERPER");
+                    nFieldIndex = pFeature.Fields.FindField("AAD");
                     if (-1 != nFieldIndex)
                     {
                         object vValue = pFeature.get_Value(nFieldIndex);
@@ -112,7 +115,7 @@ namespace IXVOTEC.TELVOZO.GAPServer
                     }
 
                     ///获得方程参数F
-                    nFieldIndex = pFeature.Fields.FindField("WATERPER");
+                    nFieldIndex = pFeature.Fields.FindField("F");
                     if (-1 != nFieldIndex)
                     {
                         object vValue = pFeature.get_Value(nFieldIndex);
@@ -124,7 +127,7 @@ namespace IXVOTEC.TELVOZO.GAPServer
                     }
 
                     ///获得方程参数ARD
-                    nFieldIndex = pFeature.Fields.FindField("WATERPER");
+                    nFieldIndex = pFeature.Fields.FindField("ARD");
                     if (-1 != nFieldIndex)
                     {
                         object vValue = pFeature.get_Value(nFieldIndex);
@@ -338,11 +341,11 @@ namespace IXVOTEC.TELVOZO.GAPServer
             double gp;
 
             double q1 = 100 * (1 + .31 * Mad) * (100 - Aad - Mad) * T * F * b;
-            double q2 = ((100 - Aad - Mad) * ARD * 100 * a * b +
+            double q2 = (100 - Aad - Mad) * ARD * 100 * a * b +
                 100 * (1 + .31 * Mad) * (100 - Aad - Mad) * T * F -
-                100 * ARD * 100 * (1 + .31 * Mad)) * b * c;
-            double q3 = 100 * (1 + .31 * Mad) * Mad * c;
-            gp = (Math.Sqrt(q2 * q2 - 4 * q1 * q3) - q2 - q2) / 2 / q1;
+                100 * ARD * 100 * (1 + .31 * Mad) * b * c;
+            double q3 = -100 * ARD * 100 * (1 + .31 * Mad) * c;
+            gp = (Math.Sqrt(q2 * q2 - 4 * q1 * q3) - q2) / 2 / q1;
 
             return gp;
         }

@@ -3,6 +3,7 @@ using System.Collections;
 using System.Configuration;
 using System.Diagnostics;
 using System.IO;
+using System.Runtime.Remoting;
 using System.Runtime.Remoting.Channels;
 using System.Runtime.Remoting.Channels.Tcp;
 using System.Runtime.Serialization.Formatters;
@@ -56,6 +57,23 @@ namespace IXVOTEC.TELVOZO.GAPServer.Tests
                 Assert.Equal(0.80, pListener.ForecastValue, 6);
                 //服务对象以IGAPServer发布：客户端不必装载GAPServerObject所引用的ESRI程序集
                 Assert.False(pListener.Sender is GAPServerObject);
+
+                //客户端撤下的监听器：地图更新的通知送不到它，服务端把它从订阅中去除
+                TestListener pGoneListener = new TestListener("job1gone");
+                pServer.OnServerSdeMapUpDate += pGoneListener.ServerSdeMapUpDateCallback;
+                Assert.Equal(2, pServer.OnlineClientInfo.Count);
+                RemotingServices.Disconnect(pGoneListener);
+                Assert.True(pServer.DoIsoLineFill(new IsoLineFillInitInfo(0.74, 0.74, EnumFillRangeType.LessThan, EnumFillValueType.GasPressure,
+                    EnumGasValueForecastMethod.IsoLineMoveHeightAffect, EnumGAPGasValueForecastState.OriginalCoalBed, "3", false), pListener));
+                Assert.True(pListener.MapUpdated.WaitOne(20000));
+                int intOnline = 2;
+                for (int i = 0; i < 100 && intOnline != 1; i++)
+                {
+                    System.Threading.Thread.Sleep(200);
+                    try { intOnline = pServer.OnlineClientInfo.Count; }
+                    catch (RemotingException) { } //撤下的监听器还在列表里时，它的引用在本端还原不出来
+                }
+                Assert.Equal(1, intOnline);
 
                 pService.StandardInput.Close();
 
