@@ -133,6 +133,17 @@ namespace IXVOTEC.TELVOZO.GAPServer.Tests
             Assert.Equal(SampleMine.Pressure(pServer, 400, 400, 1, EnumGAPGasValueForecastState.OriginalCoalBed) - pPump.PumpDescendGasP,
                 SampleMine.Pressure(pServer, 400, 400, 1, EnumGAPGasValueForecastState.PumpDescendAffect), 9);
             Assert.Equal(0.8, SampleMine.Pressure(pServer, 700, 300, 1, EnumGAPGasValueForecastState.PumpDescendAffect), 9);
+            //煤厚为空的抽放区算不出抽放量，不降低压力
+            SampleMine.Execute("UPDATE GAP_PUMPAREA_3 SET CoalSeamThick=NULL");
+            try
+            {
+                Assert.Equal(SampleMine.Pressure(pServer, 400, 400, 1, EnumGAPGasValueForecastState.OriginalCoalBed),
+                    SampleMine.Pressure(pServer, 400, 400, 1, EnumGAPGasValueForecastState.PumpDescendAffect), 9);
+            }
+            finally
+            {
+                SampleMine.Execute("UPDATE GAP_PUMPAREA_3 SET CoalSeamThick=3.0");
+            }
         }
 
         [Fact]
@@ -159,6 +170,9 @@ namespace IXVOTEC.TELVOZO.GAPServer.Tests
             Assert.Equal(32767, pServer.ForecastPointGasValue(pInfo, "TLZ01", "rules"));
             Assert.False(pServer.ForecastPointGasValue(pInfo, pListener));
             Assert.False(pListener.ForecastFinished.WaitOne(500));
+            //没有图层的煤层：初始化失败即预测失败
+            pInfo.CoalSeamCode = "9";
+            Assert.Equal(32767, pServer.ForecastPointGasValue(pInfo, "TLZ01", "rules"));
         }
     }
 }

@@ -173,7 +173,7 @@ namespace IXVOTEC.TELVOZO.GAPServer
                 while (pFeat != null)
                 {
                     //只有可信度为1的钻孔才被认为是真实钻孔
-                    if (pFeat.get_Value(pFeat.Fields.FindField("reliability")) != null)
+                    if (!Convert.IsDBNull(pFeat.get_Value(pFeat.Fields.FindField("reliability"))))
                     {
                         if((int)pFeat.get_Value(pFeat.Fields.FindField("reliability"))==1)
                         {
@@ -432,14 +432,13 @@ namespace IXVOTEC.TELVOZO.GAPServer
                             }
                             p1[2] = 0.15F;
                             h1[2] = sglH0;
-                            sglM = ZeroThreeMoreSumM(p1, h1, 3, out lngTestPoints);
-                            lngTestPoints0 = 2;
+                            sglM = ZeroThreeMoreSumM(p1, h1, 3, out lngTestPoints0);
                         }
                         pFeat = null;
                         break;
                     case 3://3个钻孔点吗的时候
-                        double[] p2 = new double[pArray.Count];
-                        double[] h2 = new double[pArray.Count];
+                        double[] p2 = new double[pArray.Count + 1];//背斜时补充一个点
+                        double[] h2 = new double[pArray.Count + 1];
 
                         for (int i = 0; i < pArray.Count; i++)
                         {
@@ -452,13 +451,13 @@ namespace IXVOTEC.TELVOZO.GAPServer
                         //看在背斜情况下的处理
                         if (IsAnticline == false)
                         {
-                            sglM = ZeroThreeMoreSumM(p2, h2, pArray.Count, out lngTestPoints);
+                            sglM = ZeroThreeMoreSumM(p2, h2, pArray.Count, out lngTestPoints0);
                         }
                         else
                         {
                             p2[pArray.Count] = 0.15F;
                             h2[pArray.Count] = sglH0;
-                            sglM = ZeroThreeMoreSumM(p2, h2, pArray.Count, out lngTestPoints);
+                            sglM = ZeroThreeMoreSumM(p2, h2, pArray.Count + 1, out lngTestPoints0);
                         }
                         pFeat = null;
                         break;

@@ -98,7 +98,7 @@ namespace IXVOTEC.TELVOZO.GAPServer
             }
             catch (System.Exception ex)
             {
-
+                throw;
             }
         }
 
@@ -152,7 +152,7 @@ namespace IXVOTEC.TELVOZO.GAPServer
             }
             catch (System.Exception ex)
             {
-
+                throw;
             }
 
 
@@ -580,7 +580,7 @@ namespace IXVOTEC.TELVOZO.GAPServer
             }
             catch (System.Exception ex)
             {
-                return null;
+                throw;
             }
 
         }

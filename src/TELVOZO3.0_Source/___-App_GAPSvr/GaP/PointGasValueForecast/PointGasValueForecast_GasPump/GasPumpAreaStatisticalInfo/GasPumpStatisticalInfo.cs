@@ -57,11 +57,11 @@ namespace IXVOTEC.TELVOZO.GAPServer
             double sglCoalSeamThick = 0.0F;
             double sglCPPCMDCH4DENSITY = 0.0F;
 
-            if (PumpAreaFeature.get_Value(PumpAreaFeature.Fields.FindField("CoalSeamThick")) != null)
+            if (!Convert.IsDBNull(PumpAreaFeature.get_Value(PumpAreaFeature.Fields.FindField("CoalSeamThick"))))
             {
                 sglCoalSeamThick = Convert.ToDouble(PumpAreaFeature.get_Value(PumpAreaFeature.Fields.FindField("CoalSeamThick")));
             }
-            if (PumpAreaFeature.get_Value(PumpAreaFeature.Fields.FindField("CoalDensity")) != null)
+            if (!Convert.IsDBNull(PumpAreaFeature.get_Value(PumpAreaFeature.Fields.FindField("CoalDensity"))))
             {
                 sglCPPCMDCH4DENSITY = Convert.ToDouble(PumpAreaFeature.get_Value(PumpAreaFeature.Fields.FindField("CoalDensity")));
             }

@@ -53,6 +53,7 @@ namespace IXVOTEC.TELVOZO.GAPServer
 			}
 			catch(System.Exception)
 			{
+				throw;
 			}
 		}
 		/// <summary>
@@ -83,6 +84,7 @@ namespace IXVOTEC.TELVOZO.GAPServer
 			}
 			catch(System.Exception)
 			{
+				throw;
 			}
 		}
 		/// <summary>
@@ -426,8 +428,8 @@ namespace IXVOTEC.TELVOZO.GAPServer
 				IFeature pFParaPoint=pFeatureCursor.NextFeature();
 				while(pFParaPoint!=null)
 				{
-					if(pFParaPoint.get_Value(pFParaPoint.Fields.FindField("CH4PRESSURE"))!=null 
-						&&pFParaPoint.get_Value(pFParaPoint.Fields.FindField("RELIABILITY"))!=null
+					if(!Convert.IsDBNull(pFParaPoint.get_Value(pFParaPoint.Fields.FindField("CH4PRESSURE"))) 
+						&&!Convert.IsDBNull(pFParaPoint.get_Value(pFParaPoint.Fields.FindField("RELIABILITY")))
 						&&Convert.ToInt32(pFParaPoint.get_Value(pFParaPoint.Fields.FindField("RELIABILITY")))==1)
 					{
 						pArray.Add(pFParaPoint);
@@ -438,7 +440,7 @@ namespace IXVOTEC.TELVOZO.GAPServer
 			}
 			catch(Exception)
 			{
-				return null;
+				throw;
 			}
 		}
 		/// <summary>
@@ -681,7 +683,7 @@ namespace IXVOTEC.TELVOZO.GAPServer
 		/// <returns>空间位置关系</returns>
 		private enumGAPTectonicToGeoCellRelation GetTectonicDisappearGeoCellLocation(IFeature pFeature)
 		{
-			string sql="Select Relation From "+ZipName.ZipClassName.GetLayerFullName(ZipName.EnumLayerName.enumGAPGeoCellTectonicRelationTable)+" Where GeoCellID="
+			string sql="Select Relation From "+ZipName.ZipClassName.GetLayerFullName(ZipName.EnumLayerName.enumGAPGeoCellTectonicRelationTable)+" Where GeoCellOID="
 				+pFeature.OID+" And CoalSeamCode=@CoalSeamCode And (Relation="+Convert.ToInt32(enumGAPTectonicToGeoCellRelation.enumTouch)+" Or Relation ="
 				+Convert.ToInt32(enumGAPTectonicToGeoCellRelation.enumContain)+")";
 			using(System.Data.SqlClient.SqlConnection conn = new System.Data.SqlClient.SqlConnection(SystemConfig.TELVOZOBaseConfig.Instance.TELVOZOSdeDBConnString))
