@@ -70,8 +70,7 @@ namespace IXVOTEC.TELVOZO.GAPServer.Tests
                 for (int i = 0; i < 100 && intOnline != 1; i++)
                 {
                     System.Threading.Thread.Sleep(200);
-                    try { intOnline = pServer.OnlineClientInfo.Count; }
-                    catch (RemotingException) { } //撤下的监听器还在列表里时，它的引用在本端还原不出来
+                    intOnline = pServer.OnlineClientInfo.Count;
                 }
                 Assert.Equal(1, intOnline);
 
