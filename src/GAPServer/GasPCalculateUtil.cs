@@ -31,8 +31,8 @@ namespace IXVOTEC.TELVOZO.GAPServer
         /// <summary>
         /// 计算有一个钻孔的瓦斯压力增量的趋势线斜率
         /// </summary>
-        /// <param name="p1">糜点的瓦斯压力（MPa）</param>
-        /// <param name="h1">糜点的地层标高（m）</param>
+        /// <param name="p1">测点的瓦斯压力（MPa）</param>
+        /// <param name="h1">测点的地层标高（m）</param>
         /// <param name="sglH0">煤层起始标高（m）</param>
         /// <returns></returns>
         public static double OnePointM(double p1, double h1, double sglH0)
@@ -53,8 +53,8 @@ namespace IXVOTEC.TELVOZO.GAPServer
         /// <summary>
         /// 计算一个钻孔的计算点位置的瓦斯压力
         /// </summary>
-        /// <param name="p1">糜点的瓦斯压力</param>
-        /// <param name="h1">糜点的地层标高</param>
+        /// <param name="p1">测点的瓦斯压力</param>
+        /// <param name="h1">测点的地层标高</param>
         /// <param name="sglH0">煤层起始标高</param>
         /// <param name="h">计算深度</param>
         /// <returns>计算点瓦斯压力（MPa）</returns>
@@ -83,10 +83,10 @@ namespace IXVOTEC.TELVOZO.GAPServer
         /// <summary>
         /// 指定两个邻近钻孔计算关键点位的瓦斯压力值，动态的求解一元方程组得截距与斜率
         /// </summary>
-        /// <param name="p1">糜点1的瓦斯压力</param>
-        /// <param name="p2">糜点2的瓦斯压力</param>
-        /// <param name="h1">糜点1的地层标高</param>
-        /// <param name="h2">糜点2的地层标高</param>
+        /// <param name="p1">测点1的瓦斯压力</param>
+        /// <param name="p2">测点2的瓦斯压力</param>
+        /// <param name="h1">测点1的地层标高</param>
+        /// <param name="h2">测点2的地层标高</param>
         /// <param name="h">计算深度</param>
         /// <returns>计算点瓦斯压力（MPa）</returns>
         public static double TwoPointP(double p1, double p2, double h1, double h2, double h)
@@ -97,7 +97,7 @@ namespace IXVOTEC.TELVOZO.GAPServer
         }
 
         /// <summary>
-        /// 指定大于2个邻近钻孔计算关键点位的瓦斯压力值，该算法按照近距离糜点位的单点计算算法确定瓦斯压力值
+        /// 指定大于2个邻近钻孔计算关键点位的瓦斯压力值，该算法按照近距离测点位的单点计算算法确定瓦斯压力值
         /// </summary>
         /// <param name="h">由小到大已经排列的n个钻孔深度</param>
         /// <param name="p">与之对应的n个钻孔测点位的瓦斯压力值</param>
@@ -207,21 +207,21 @@ namespace IXVOTEC.TELVOZO.GAPServer
            
             try
             {
-                int lngF01WKCBA;//瓦斯压力字段位置
+                int intGasPFieldIndex;//瓦斯压力字段位置
                 IFeature pFeat;//关联到钻孔点要素的要素
-                int intGeoDangerCount = pArray.Count;//关联的钻孔数目
+                int intBoreHoleCount = pArray.Count;//关联的钻孔数目
 
-                if (intGeoDangerCount >= 3){intGeoDangerCount = 3;}
+                if (intBoreHoleCount >= 3){intBoreHoleCount = 3;}
 
-                switch (intGeoDangerCount)
+                switch (intBoreHoleCount)
                 {
                     case 1:
                         //取出关联要素，获取要素瓦斯压力值和标高值
                         pFeat = (IFeature)pArray.get_Element(0);
-                        lngF01WKCBA = pFeat.Class.FindField("CH4PRESSURE");
+                        intGasPFieldIndex = pFeat.Class.FindField("CH4PRESSURE");
                         IPoint pPoint1 = pFeat.Shape as IPoint;
-                        double h1 = (double)GetRasterH(pPoint1, pGndRasterLayer, pCoalRasterLayer);
-                        sglP = OnePointP((double)pFeat.get_Value(lngF01WKCBA), h1, h0, Depth);
+                        double h1 = GetRasterH(pPoint1, pGndRasterLayer, pCoalRasterLayer);
+                        sglP = OnePointP((double)pFeat.get_Value(intGasPFieldIndex), h1, h0, Depth);
                         break;
                     case 2:
                         double[] p2 = new double[pArray.Count];
@@ -230,11 +230,11 @@ namespace IXVOTEC.TELVOZO.GAPServer
                         for (int i = 0; i < 2; i++)
                         {
                             pFeat = (IFeature)pArray.get_Element(i);
-                            lngF01WKCBA = pFeat.Class.FindField("CH4PRESSURE");
+                            intGasPFieldIndex = pFeat.Class.FindField("CH4PRESSURE");
                             IPoint pPoint2 = pFeat.Shape as IPoint;
-                            double tmpP = (double)GetRasterH(pPoint2, pGndRasterLayer, pCoalRasterLayer);
-                            p2[i] = (double)pFeat.get_Value(lngF01WKCBA);
-                            h2[i] = tmpP;
+                            double tmpH = GetRasterH(pPoint2, pGndRasterLayer, pCoalRasterLayer);
+                            p2[i] = (double)pFeat.get_Value(intGasPFieldIndex);
+                            h2[i] = tmpH;
                         }
                         sglP = TwoPointP(p2[0], p2[1], h2[0], h2[1], Depth);
                         break;
@@ -245,11 +245,11 @@ namespace IXVOTEC.TELVOZO.GAPServer
                         for (int i = 0; i < pArray.Count; i++)
                         {
                             pFeat = (IFeature)pArray.get_Element(i);
-                            lngF01WKCBA = pFeat.Class.FindField("CH4PRESSURE");
+                            intGasPFieldIndex = pFeat.Class.FindField("CH4PRESSURE");
                             IPoint pPoint3 = pFeat.Shape as IPoint;
-                            double tmpP = (double)GetRasterH(pPoint3, pGndRasterLayer, pCoalRasterLayer);
-                            p[i] = (double)pFeat.get_Value(lngF01WKCBA);
-                            h[i] = tmpP;
+                            double tmpH = GetRasterH(pPoint3, pGndRasterLayer, pCoalRasterLayer);
+                            p[i] = (double)pFeat.get_Value(intGasPFieldIndex);
+                            h[i] = tmpH;
                         }
                         sglP = ThreeMorePointP(h, p, Depth, pArray.Count, h0);
                         break;
@@ -268,7 +268,7 @@ namespace IXVOTEC.TELVOZO.GAPServer
         /// <param name="pCoalRasterLayer">二维煤层面栅格图层</param>
         /// <param name="pGndRasterLayer">二维地面栅格图层</param>
         /// <param name="pArrayRightPoint">右侧角点数组</param>
-        /// <param name="pTestPointFeatCls">饿钻孔要素数组</param>
+        /// <param name="pTestPointFeatCls">钻孔要素类</param>
         /// <param name="sglDepth">计算深度</param>
         /// <param name="sglH0">煤层起始埋深</param>
         /// <returns>右侧计算的瓦斯压力结果</returns>
@@ -309,9 +309,9 @@ namespace IXVOTEC.TELVOZO.GAPServer
                     //2个右侧角点的时候
                     case 2:
                         IFeature pFeat = (IFeature)pArrayRightPoint.get_Element(0);
-                        int lngF01WKCBA = pFeat.Class.FindField("CH4PRESSURE");
-                        Double dblP = (double)pFeat.get_Value(lngF01WKCBA);
-                        Double dblH = (double)GetRasterH(pFeat.Shape as IPoint, pGndRasterLayer, pCoalRasterLayer);
+                        int intGasPFieldIndex = pFeat.Class.FindField("CH4PRESSURE");
+                        Double dblP = (double)pFeat.get_Value(intGasPFieldIndex);
+                        Double dblH = GetRasterH(pFeat.Shape as IPoint, pGndRasterLayer, pCoalRasterLayer);
                         sglM = JudgeAndGetSumM(pCoalRasterLayer, pGndRasterLayer, pArrayRightPoint, out lngTestPoints, sglH0) / lngTestPoints;
                         P = dblP + (sglM * (sglDepth - dblH));
                         break;
@@ -360,7 +360,7 @@ namespace IXVOTEC.TELVOZO.GAPServer
 
             try
             {
-                int lngF01WKCBA;//瓦斯压力字段位置
+                int intGasPFieldIndex;//瓦斯压力字段位置
                 double dblP, dblH;
                 IFeature pFeat;//关联到钻孔点要素的要素
                 double[] p1;
@@ -378,9 +378,9 @@ namespace IXVOTEC.TELVOZO.GAPServer
                         if (IsAnticline == false)
                         {
                             pFeat = (IFeature)pArray.get_Element(0);
-                            lngF01WKCBA = pFeat.Fields.FindField("CH4PRESSURE");
-                            dblP = (double)pFeat.get_Value(lngF01WKCBA);
-                            dblH = (double)GasPCalculateUtil.GetRasterH(pFeat.Shape as IPoint, pGndRasterLayer, pCoalRasterLayer);
+                            intGasPFieldIndex = pFeat.Fields.FindField("CH4PRESSURE");
+                            dblP = (double)pFeat.get_Value(intGasPFieldIndex);
+                            dblH = GasPCalculateUtil.GetRasterH(pFeat.Shape as IPoint, pGndRasterLayer, pCoalRasterLayer);
                             sglM = OnePointM(dblP, dblH, sglH0);
                             lngTestPoints0 = 1;
                         }
@@ -390,7 +390,7 @@ namespace IXVOTEC.TELVOZO.GAPServer
                             double[] h0 = new double[2];
                             pFeat = (IFeature)pArray.get_Element(0);
                             dblP = (double)pFeat.get_Value(pFeat.Fields.FindField("CH4PRESSURE"));
-                            dblH = (double)GasPCalculateUtil.GetRasterH(pFeat.Shape as IPoint, pGndRasterLayer, pCoalRasterLayer);
+                            dblH = GasPCalculateUtil.GetRasterH(pFeat.Shape as IPoint, pGndRasterLayer, pCoalRasterLayer);
                             p0[0] = dblP;
                             h0[0] = dblH;
                             p0[1] = 0.15F;
@@ -411,7 +411,7 @@ namespace IXVOTEC.TELVOZO.GAPServer
                             {
                                 pFeat = (IFeature)pArray.get_Element(i);
                                 dblP = (double)pFeat.get_Value(pFeat.Fields.FindField("CH4PRESSURE"));
-                                dblH = (double)GasPCalculateUtil.GetRasterH(pFeat.Shape as IPoint, pGndRasterLayer, pCoalRasterLayer);
+                                dblH = GasPCalculateUtil.GetRasterH(pFeat.Shape as IPoint, pGndRasterLayer, pCoalRasterLayer);
                                 p1[i] = dblP;
                                 h1[i] = dblH;
                             }
@@ -426,7 +426,7 @@ namespace IXVOTEC.TELVOZO.GAPServer
                             {
                                 pFeat = (IFeature)pArray.get_Element(i);
                                 dblP = (double)pFeat.get_Value(pFeat.Fields.FindField("CH4PRESSURE"));
-                                dblH = (double)GasPCalculateUtil.GetRasterH(pFeat.Shape as IPoint, pGndRasterLayer, pCoalRasterLayer);
+                                dblH = GasPCalculateUtil.GetRasterH(pFeat.Shape as IPoint, pGndRasterLayer, pCoalRasterLayer);
                                 p1[i] = dblP;
                                 h1[i] = dblH;
                             }
@@ -436,7 +436,7 @@ namespace IXVOTEC.TELVOZO.GAPServer
                         }
                         pFeat = null;
                         break;
-                    case 3://3个钻孔点吗的时候
+                    case 3://3个钻孔点的时候
                         double[] p2 = new double[pArray.Count + 1];//背斜时补充一个点
                         double[] h2 = new double[pArray.Count + 1];
 
@@ -444,7 +444,7 @@ namespace IXVOTEC.TELVOZO.GAPServer
                         {
                             pFeat = (IFeature)pArray.get_Element(i);
                             dblP = (double)pFeat.get_Value(pFeat.Fields.FindField("CH4PRESSURE"));
-                            dblH = (double)GasPCalculateUtil.GetRasterH(pFeat.Shape as IPoint, pGndRasterLayer, pCoalRasterLayer);
+                            dblH = GasPCalculateUtil.GetRasterH(pFeat.Shape as IPoint, pGndRasterLayer, pCoalRasterLayer);
                             p2[i] = dblP;
                             h2[i] = dblH;
                         }
@@ -473,10 +473,10 @@ namespace IXVOTEC.TELVOZO.GAPServer
         }
         
         /// <summary>
-        /// 多个控制钻孔情况下计算瓦斯压力的趋劳斜率
+        /// 多个控制钻孔情况下计算瓦斯压力的趋势斜率
         /// </summary>
         /// <param name="p">测点的瓦斯压力值</param>
-        /// <param name="h">就的测点的地层标高</param>
+        /// <param name="h">测点的地层标高</param>
         /// <param name="n">钻孔的层数</param>
         /// <param name="lngTestPoints">参与计算的点数</param>
         /// <returns></returns>
@@ -485,35 +485,35 @@ namespace IXVOTEC.TELVOZO.GAPServer
             int i, j;
             int lngM = 0;
             double sglSumM = 0.0F;
-            double[] melemt = new double[n * n];
+            double[] dblPairM = new double[n * n];
             //构造两两组合之间的的斜率
             for (i = 0; i < n; i++)
             {
                 j = i + 1;
                 while (j < n)
                 {
-                    melemt[lngM] = (p[i] - p[j]) / (h[i] - h[j]);
+                    dblPairM[lngM] = (p[i] - p[j]) / (h[i] - h[j]);
                     lngM = lngM + 1;
                     j = j + 1;
                 }
             }
             for (i = 0; i < lngM; i++)
             {
-                sglSumM = sglSumM + System.Math.Abs(melemt[i]);
+                sglSumM = sglSumM + System.Math.Abs(dblPairM[i]);
             }
             lngTestPoints = lngM;
             return sglSumM;
         }
 
         /// <summary>
-        /// 最小二乘法计算对地面的瓦斯打压力，
+        /// 最小二乘法计算对地面的瓦斯压力
         /// </summary>
         /// <param name="p">关联钻孔的瓦斯压力数组</param>
         /// <param name="h">关联钻孔的埋深数组</param>
         /// <param name="realh">实际计算的深度</param>
         /// <param name="n">用于计算的钻孔的层数</param>
         /// <returns>计算的瓦斯压力</returns>
-        public static double OterP(double[] p, double[] h, double realh, int n)
+        public static double LeastSquaresP(double[] p, double[] h, double realh, int n)
         {
             double sglP0 = 30.0F;
             double sglP = 0.15F;
@@ -607,17 +607,17 @@ namespace IXVOTEC.TELVOZO.GAPServer
             double sglH = 0.0F;//计算结果区域
             try
             {
-                IRaster pCoalRaster = pRasterOverlayer.Raster as IRaster;//展示煤体顶面的栅格
-                IRasterSurface pCoalRasterSurface = new RasterSurfaceClass();//将栅格转化为空间分析可以调用的面
-                pCoalRasterSurface.PutRaster(pCoalRaster, 0);
-                ISurface pCoalSurface = pCoalRasterSurface as ISurface;
-
-                IRaster pGndRaster = pRasterUnderlayer.Raster as IRaster;//展示地面的栅格
+                IRaster pGndRaster = pRasterOverlayer.Raster;//展示地面的栅格
                 IRasterSurface pGndRasterSurface = new RasterSurfaceClass();//将栅格转化为空间分析可以调用的面
                 pGndRasterSurface.PutRaster(pGndRaster, 0);
                 ISurface pGndSurface = pGndRasterSurface as ISurface;
 
-                sglH = pCoalSurface.GetElevation(pPoint) - pGndSurface.GetElevation(pPoint);
+                IRaster pCoalRaster = pRasterUnderlayer.Raster;//展示煤体顶面的栅格
+                IRasterSurface pCoalRasterSurface = new RasterSurfaceClass();//将栅格转化为空间分析可以调用的面
+                pCoalRasterSurface.PutRaster(pCoalRaster, 0);
+                ISurface pCoalSurface = pCoalRasterSurface as ISurface;
+
+                sglH = pGndSurface.GetElevation(pPoint) - pCoalSurface.GetElevation(pPoint);
                 return sglH;
             }
             catch

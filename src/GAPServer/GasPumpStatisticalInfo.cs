@@ -44,18 +44,14 @@ namespace IXVOTEC.TELVOZO.GAPServer
         /// <param name="pGAPParamAvgValueInfo">平均参数信息</param>
         public GasPumpStatisticalInfo(IFeature PumpAreaFeature, string MineCode, string CoalSeamCode, GAPParamAvgValueInfo pGAPParamAvgValueInfo)
         {
-            m_PumpAreaFeature = null;
-            m_pPumpArea = null;
             m_strPumpAreaName = "";
-            m_PumpGasContentIn1TCoal = 0.0F;
-            m_PumpDescendGasP = 0.0F;
             m_PumpAreaFeature = PumpAreaFeature;
             m_pPumpArea = PumpAreaFeature.ShapeCopy as IPolygon;
             GAPCommonUtil.MakePolygonTopoValid(m_pPumpArea);
             IArea pPumpArea = m_pPumpArea as IArea;
 
             double sglCoalSeamThick = 0.0F;
-            double sglCPPCMDCH4DENSITY = 0.0F;
+            double sglCoalDensity = 0.0F;
 
             if (!Convert.IsDBNull(PumpAreaFeature.get_Value(PumpAreaFeature.Fields.FindField("CoalSeamThick"))))
             {
@@ -63,7 +59,7 @@ namespace IXVOTEC.TELVOZO.GAPServer
             }
             if (!Convert.IsDBNull(PumpAreaFeature.get_Value(PumpAreaFeature.Fields.FindField("CoalDensity"))))
             {
-                sglCPPCMDCH4DENSITY = Convert.ToDouble(PumpAreaFeature.get_Value(PumpAreaFeature.Fields.FindField("CoalDensity")));
+                sglCoalDensity = Convert.ToDouble(PumpAreaFeature.get_Value(PumpAreaFeature.Fields.FindField("CoalDensity")));
             }
 
             double sglCoalV = pPumpArea.Area * sglCoalSeamThick;
@@ -77,7 +73,7 @@ namespace IXVOTEC.TELVOZO.GAPServer
 
             #endregion
 
-            //获取主数据带你
+            //读取抽放区的抽放记录
             using (SqlConnection sqlConn = new SqlConnection(TELVOZOBaseConfig.Instance.TELVOZOSdeDBConnString))
             {
                 sqlConn.Open();
@@ -96,7 +92,7 @@ namespace IXVOTEC.TELVOZO.GAPServer
                     double T1 = reader.GetDouble(5);
                     double T0 = reader.GetDouble(6);
                     double P1 = reader.GetDouble(7);
-                    sumPumpGasContentIn1TCoal += CalPumpGasContentIn1TCoal(PumpMinites, Qc, x, T1, T0, sglCPPCMDCH4DENSITY, sglCoalV, P1);
+                    sumPumpGasContentIn1TCoal += CalPumpGasContentIn1TCoal(PumpMinites, Qc, x, T1, T0, sglCoalDensity, sglCoalV, P1);
                 }
                 this.m_PumpGasContentIn1TCoal = sumPumpGasContentIn1TCoal;
                 m_PumpDescendGasP = PointGasValueForecast.GetGasPFromCByAdsorbConstant(sumPumpGasContentIn1TCoal, pGAPParamAvgValueInfo);
@@ -196,10 +192,10 @@ namespace IXVOTEC.TELVOZO.GAPServer
         private double CalPumpGasContentIn1TCoal(int PumpMinites, double Qc, double x, double T1, double T0,
                                                   double CoalDensity, double CoalV, double P1)
         {
-            double ss = (Qc * P1 * x * (273 + T0) / (273 + T1));//标准的抽放量，暂时采用的公式准确，出现在第二参考文献里面。的第15面
-            double sss = ss * PumpMinites;//抽放总量
-            double ssss = CoalV * CoalDensity;//煤的质量
-            return sss / ssss;//返回吨煤抽放瓦斯量
+            double dblStdPumpRate = (Qc * P1 * x * (273 + T0) / (273 + T1));//标准的抽放量，暂时采用的公式准确，出现在第二参考文献里面。的第15面
+            double dblPumpTotal = dblStdPumpRate * PumpMinites;//抽放总量
+            double dblCoalMass = CoalV * CoalDensity;//煤的质量
+            return dblPumpTotal / dblCoalMass;//返回吨煤抽放瓦斯量
         }
 
         #endregion 

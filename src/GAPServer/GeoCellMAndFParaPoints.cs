@@ -23,13 +23,6 @@ namespace IXVOTEC.TELVOZO.GAPServer
         public GeoCellMAndFParaPoints(IFeature pFeatureGeoCell, IArray pArrayFPPoints,GAPForecastRuleSettingInfo pGAPForecastRuleSettingInfo, EnumGasValueForecastMethod pEnumGasValueForecastMethod,
             IRasterLayer pRasterLayerGround, IRasterLayer pRasterLayerCoalSeam)
         {
-            this.m_pGeoCellFeature = null;
-            this.m_pArrayFPPoint = null;
-            this.m_KeyPoints = null;
-            this.m_pRasterLayerGround = null;
-            this.m_pRasterLayerCoalSeam = null;
-            this.m_GAPForecastRuleSettingInfo = null;
-            this.m_DicGAPKeyPointInfo = null;
             this.m_pGeoCellFeature = pFeatureGeoCell;
             this.m_pRasterLayerCoalSeam = pRasterLayerCoalSeam;
             this.m_pRasterLayerGround = pRasterLayerGround;
@@ -67,13 +60,6 @@ namespace IXVOTEC.TELVOZO.GAPServer
         public GeoCellMAndFParaPoints(IFeature pFeatureGeoCell, IArray pArrayFPPoints,Dictionary<int, GAPKeyPointInfo> DicGAPKeyPointInfo, GAPForecastRuleSettingInfo pGAPForecastRuleSettingInfo,EnumGasValueForecastMethod pEnumGasValueForecastMethod,
             IRasterLayer pRasterLayerGround, IRasterLayer pRasterLayerCoalSeam)
         {
-            this.m_pGeoCellFeature = null;
-            this.m_pArrayFPPoint = null;
-            this.m_KeyPoints = null;
-            this.m_pRasterLayerGround = null;
-            this.m_pRasterLayerCoalSeam = null;
-            this.m_GAPForecastRuleSettingInfo = null;
-            this.m_DicGAPKeyPointInfo = null;
             this.m_pGeoCellFeature = pFeatureGeoCell;
             this.m_pRasterLayerCoalSeam = pRasterLayerCoalSeam;
             this.m_pRasterLayerGround = pRasterLayerGround;

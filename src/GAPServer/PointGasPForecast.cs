@@ -46,9 +46,9 @@ namespace IXVOTEC.TELVOZO.GAPServer
 				
 				m_pTectonicFeatureLayer=MapLayerManagerLib.MapLayerAOUtil.FindFeatureLayerByNameFromMap(pMap,ZipName.ZipClassName.GetLayerFullName(ZipName.EnumLayerName.enumGAPTectonicpolylineLayer,CoalSeamCode,ZipName.EnumGeometryType.enumPolyline));
 				
-				m_pCoalSeamRasterLayer=MapLayerManagerLib.MapLayerAOUtil.FindRasterLayerByNameFromMap(pMap,ZipName.ZipClassName.GetLayerFullName((ZipName.EnumLayerName)9501,CoalSeamCode,ZipName.EnumGeometryType.enumGrid));
+				m_pCoalSeamRasterLayer=MapLayerManagerLib.MapLayerAOUtil.FindRasterLayerByNameFromMap(pMap,ZipName.ZipClassName.GetLayerFullName(ZipName.EnumLayerName.MAP_LAYER_COALSEAM_TS,CoalSeamCode,ZipName.EnumGeometryType.enumGrid));
 
-				m_pGroundRasterLayer=MapLayerManagerLib.MapLayerAOUtil.FindRasterLayerByNameFromMap(pMap,ZipName.ZipClassName.GetLayerFullName((ZipName.EnumLayerName)9502,CoalSeamCode,ZipName.EnumGeometryType.enumGrid));
+				m_pGroundRasterLayer=MapLayerManagerLib.MapLayerAOUtil.FindRasterLayerByNameFromMap(pMap,ZipName.ZipClassName.GetLayerFullName(ZipName.EnumLayerName.MAP_LAYER_GROUND_TS,CoalSeamCode,ZipName.EnumGeometryType.enumGrid));
 			
 			}
 			catch(System.Exception)
@@ -78,9 +78,9 @@ namespace IXVOTEC.TELVOZO.GAPServer
 				
 				m_pTectonicFeatureLayer=MapLayerManagerLib.MapLayerAOUtil.FindFeatureLayerByNameFromMap(pMap,ZipName.ZipClassName.GetLayerFullName(ZipName.EnumLayerName.enumGAPTectonicpolylineLayer,CoalSeamCode,ZipName.EnumGeometryType.enumPolyline));
 				
-				m_pCoalSeamRasterLayer=MapLayerManagerLib.MapLayerAOUtil.FindRasterLayerByNameFromMap(pMap,ZipName.ZipClassName.GetLayerFullName((ZipName.EnumLayerName)9501,CoalSeamCode,ZipName.EnumGeometryType.enumGrid));
+				m_pCoalSeamRasterLayer=MapLayerManagerLib.MapLayerAOUtil.FindRasterLayerByNameFromMap(pMap,ZipName.ZipClassName.GetLayerFullName(ZipName.EnumLayerName.MAP_LAYER_COALSEAM_TS,CoalSeamCode,ZipName.EnumGeometryType.enumGrid));
 
-				m_pGroundRasterLayer=MapLayerManagerLib.MapLayerAOUtil.FindRasterLayerByNameFromMap(pMap,ZipName.ZipClassName.GetLayerFullName((ZipName.EnumLayerName)9502,ZipName.EnumGeometryType.enumGrid));
+				m_pGroundRasterLayer=MapLayerManagerLib.MapLayerAOUtil.FindRasterLayerByNameFromMap(pMap,ZipName.ZipClassName.GetLayerFullName(ZipName.EnumLayerName.MAP_LAYER_GROUND_TS,ZipName.EnumGeometryType.enumGrid));
 			}
 			catch(System.Exception)
 			{
@@ -831,7 +831,7 @@ namespace IXVOTEC.TELVOZO.GAPServer
 						dblpressure[i]=(double)pFeature.get_Value(pFeature.Fields.FindField("ch4Pressure"));
 
 					}
-					return GasPCalculateUtil.OterP(dblpressure,dblDepth,FPointDepth,pPerTouchList.Count);
+					return GasPCalculateUtil.LeastSquaresP(dblpressure,dblDepth,FPointDepth,pPerTouchList.Count);
 				}
 				else
 				{
@@ -859,7 +859,7 @@ namespace IXVOTEC.TELVOZO.GAPServer
                             dblDepth[i] = SpatialOpUtil.GetPointDepth(pFeature.ShapeCopy as IPoint, m_pGroundRasterLayer, m_pCoalSeamRasterLayer);
 							dblpressure[i]=(double)pFeature.get_Value(pFeature.Fields.FindField("ch4Pressure"));
 						}
-						return (double)GasPCalculateUtil.GetTectonicDisappearGeoCellDeepP(dblpressure,dblDepth,FPointDepth,pPerTouchList.Count);
+						return GasPCalculateUtil.GetTectonicDisappearGeoCellDeepP(dblpressure,dblDepth,FPointDepth,pPerTouchList.Count);
 					}
 					else
 					{

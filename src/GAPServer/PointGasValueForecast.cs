@@ -244,22 +244,22 @@ namespace IXVOTEC.TELVOZO.GAPServer
                                      return 0;
                              }
                          case EnumGasValueForecastMethod.GasContentAdsorbConstant:
-                             double GetGasC = GetPointGasValue(intGeoCellOID, dblPointDepth, pEnumGasValueForecastMethod);
+                             double dblGasC = GetPointGasValue(intGeoCellOID, dblPointDepth, pEnumGasValueForecastMethod);
                              switch (pEnumGAPGasValueForecastState)
                              {
                                  case EnumGAPGasValueForecastState.OriginalCoalBed:
-                                     return GetGasPFromCByAdsorbConstant(GetGasC);
+                                     return GetGasPFromCByAdsorbConstant(dblGasC);
                                  case EnumGAPGasValueForecastState.PumpDescendAffect:
                                      {
                                          GasPumpStatisticalInfo pGasPumpStatisticalInfo = GetCurGasPumpStatisticalInfo(pPoint);
                                          if (pGasPumpStatisticalInfo == null)
                                          {
-                                             return GetGasPFromCByAdsorbConstant(GetGasC);
+                                             return GetGasPFromCByAdsorbConstant(dblGasC);
                                          }
                                          else
                                          {
-                                             GetGasC = GetGasC - pGasPumpStatisticalInfo.PumpGasContentIn1TCoal;
-                                             return GetGasPFromCByAdsorbConstant(GetGasC);
+                                             dblGasC = dblGasC - pGasPumpStatisticalInfo.PumpGasContentIn1TCoal;
+                                             return GetGasPFromCByAdsorbConstant(dblGasC);
                                          }
                                      }
                                  case EnumGAPGasValueForecastState.CoalBedExploitAffect:
@@ -271,7 +271,7 @@ namespace IXVOTEC.TELVOZO.GAPServer
                                          }
                                          else
                                          {
-                                             return GetGasPFromCByAdsorbConstant(GetGasC);
+                                             return GetGasPFromCByAdsorbConstant(dblGasC);
                                          }
                                      }
                                  case EnumGAPGasValueForecastState.CoalBedBothEffects:
@@ -281,19 +281,19 @@ namespace IXVOTEC.TELVOZO.GAPServer
                                          GasPumpStatisticalInfo pGasPumpStatisticalInfo = GetCurGasPumpStatisticalInfo(pPoint);
                                          if (pGasPumpStatisticalInfo == null)
                                          {
-                                             dblPumpAreaGasP = GetGasPFromCByAdsorbConstant(GetGasC);
+                                             dblPumpAreaGasP = GetGasPFromCByAdsorbConstant(dblGasC);
                                          }
                                          else
                                          {
-                                             GetGasC = GetGasC - pGasPumpStatisticalInfo.PumpGasContentIn1TCoal;
-                                             dblPumpAreaGasP = GetGasPFromCByAdsorbConstant(GetGasC);
+                                             dblGasC = dblGasC - pGasPumpStatisticalInfo.PumpGasContentIn1TCoal;
+                                             dblPumpAreaGasP = GetGasPFromCByAdsorbConstant(dblGasC);
                                          }
 
                                          double dblProtectedGasP = 0;
                                          bool blnIsProtectedArea = GetProtecedAreaGasP(pPoint, out dblProtectedGasP);
                                          if (!blnIsProtectedArea)
                                          {
-                                             dblProtectedGasP = GetGasPFromCByAdsorbConstant(GetGasC);
+                                             dblProtectedGasP = GetGasPFromCByAdsorbConstant(dblGasC);
                                          }
 
                                          if (dblPumpAreaGasP > dblProtectedGasP)
@@ -363,21 +363,21 @@ namespace IXVOTEC.TELVOZO.GAPServer
                                              dblPumpAreaGasC = GetPointGasValue(intGeoCellOID, dblPointDepth, pEnumGasValueForecastMethod) - pGasPumpStatisticalInfo.PumpGasContentIn1TCoal;
                                          }
 
-                                         double _dblProtectedGasC = 0;
+                                         double dblProtectedGasC = 0;
                                          double dblProtectedGasP = 0;
                                          bool blnIsProtectedArea = GetProtecedAreaGasP(pPoint, out dblProtectedGasP);
                                          if (blnIsProtectedArea)
                                          {
-                                             _dblProtectedGasC = this.GetGasCFromPByAdsorbConstant(dblProtectedGasP);
+                                             dblProtectedGasC = this.GetGasCFromPByAdsorbConstant(dblProtectedGasP);
                                          }
                                          else
                                          {
-                                             _dblProtectedGasC = GetPointGasValue(intGeoCellOID, dblPointDepth, pEnumGasValueForecastMethod);
+                                             dblProtectedGasC = GetPointGasValue(intGeoCellOID, dblPointDepth, pEnumGasValueForecastMethod);
                                          }
 
-                                         if (dblPumpAreaGasC > _dblProtectedGasC)
+                                         if (dblPumpAreaGasC > dblProtectedGasC)
                                          {
-                                             return _dblProtectedGasC;
+                                             return dblProtectedGasC;
                                          }
                                          else
                                          {
@@ -390,21 +390,21 @@ namespace IXVOTEC.TELVOZO.GAPServer
                                      return 0;
                              }
                          case EnumGasValueForecastMethod.AdsorbConstant:
-                             double GetGasP = GetPointGasValue(intGeoCellOID, dblPointDepth, pEnumGasValueForecastMethod);
+                             double dblGasP = GetPointGasValue(intGeoCellOID, dblPointDepth, pEnumGasValueForecastMethod);
                              switch (pEnumGAPGasValueForecastState)
                              {
                                  case EnumGAPGasValueForecastState.OriginalCoalBed:
-                                     return this.GetGasCFromPByAdsorbConstant(GetGasP);
+                                     return this.GetGasCFromPByAdsorbConstant(dblGasP);
                                  case EnumGAPGasValueForecastState.PumpDescendAffect:
                                      {
                                          GasPumpStatisticalInfo pGasPumpStatisticalInfo = GetCurGasPumpStatisticalInfo(pPoint);
                                          if (pGasPumpStatisticalInfo == null)
                                          {
-                                             return this.GetGasCFromPByAdsorbConstant(GetGasP);
+                                             return this.GetGasCFromPByAdsorbConstant(dblGasP);
                                          }
                                          else
                                          {
-                                             return this.GetGasCFromPByAdsorbConstant(GetGasP) - pGasPumpStatisticalInfo.PumpGasContentIn1TCoal;
+                                             return this.GetGasCFromPByAdsorbConstant(dblGasP) - pGasPumpStatisticalInfo.PumpGasContentIn1TCoal;
                                          }
                                      }
                                  case EnumGAPGasValueForecastState.CoalBedExploitAffect:
@@ -416,42 +416,42 @@ namespace IXVOTEC.TELVOZO.GAPServer
                                          }
                                          else
                                          {
-                                             return this.GetGasCFromPByAdsorbConstant(GetGasP);
+                                             return this.GetGasCFromPByAdsorbConstant(dblGasP);
                                          }
                                      }
                                  case EnumGAPGasValueForecastState.CoalBedBothEffects:
                                      {
 
-                                         double dblPumpAreaGasP = 0;
+                                         double dblPumpAreaGasC = 0;
                                          GasPumpStatisticalInfo pGasPumpStatisticalInfo = GetCurGasPumpStatisticalInfo(pPoint);
                                          if (pGasPumpStatisticalInfo == null)
                                          {
-                                             dblPumpAreaGasP = this.GetGasCFromPByAdsorbConstant(GetGasP);
+                                             dblPumpAreaGasC = this.GetGasCFromPByAdsorbConstant(dblGasP);
                                          }
                                          else
                                          {
-                                             dblPumpAreaGasP = this.GetGasCFromPByAdsorbConstant(GetGasP) - pGasPumpStatisticalInfo.PumpGasContentIn1TCoal;
+                                             dblPumpAreaGasC = this.GetGasCFromPByAdsorbConstant(dblGasP) - pGasPumpStatisticalInfo.PumpGasContentIn1TCoal;
                                          }
 
-                                         double dblProtectedGasP = 0;
                                          double dblProtectedGasC = 0;
-                                         bool blnIsProtectedArea = GetProtecedAreaGasP(pPoint, out dblProtectedGasC);
+                                         double dblProtectedGasP = 0;
+                                         bool blnIsProtectedArea = GetProtecedAreaGasP(pPoint, out dblProtectedGasP);
                                          if (blnIsProtectedArea)
                                          {
-                                             dblProtectedGasP = this.GetGasCFromPByAdsorbConstant(dblProtectedGasC);
+                                             dblProtectedGasC = this.GetGasCFromPByAdsorbConstant(dblProtectedGasP);
                                          }
                                          else
                                          {
-                                             dblProtectedGasP = this.GetGasCFromPByAdsorbConstant(GetGasP);
+                                             dblProtectedGasC = this.GetGasCFromPByAdsorbConstant(dblGasP);
                                          }
 
-                                         if (dblPumpAreaGasP > dblProtectedGasP)
+                                         if (dblPumpAreaGasC > dblProtectedGasC)
                                          {
-                                             return dblProtectedGasP;
+                                             return dblProtectedGasC;
                                          }
                                          else
                                          {
-                                             return dblPumpAreaGasP;
+                                             return dblPumpAreaGasC;
                                          }
 
 
@@ -461,21 +461,21 @@ namespace IXVOTEC.TELVOZO.GAPServer
                                      return 0;
                              }
                          case EnumGasValueForecastMethod.CoalSampleParameter:
-                             GetGasP = GetPointGasValue(intGeoCellOID, dblPointDepth, pEnumGasValueForecastMethod);
+                             dblGasP = GetPointGasValue(intGeoCellOID, dblPointDepth, pEnumGasValueForecastMethod);
                              switch (pEnumGAPGasValueForecastState)
                              {
                                  case EnumGAPGasValueForecastState.OriginalCoalBed:
-                                     return this.GetGasCFromPByCoalSampleParameter(GetGasP);
+                                     return this.GetGasCFromPByCoalSampleParameter(dblGasP);
                                  case EnumGAPGasValueForecastState.PumpDescendAffect:
                                      {
                                          GasPumpStatisticalInfo pGasPumpStatisticalInfo = GetCurGasPumpStatisticalInfo(pPoint);
                                          if (pGasPumpStatisticalInfo == null)
                                          {
-                                             return this.GetGasCFromPByCoalSampleParameter(GetGasP);
+                                             return this.GetGasCFromPByCoalSampleParameter(dblGasP);
                                          }
                                          else
                                          {
-                                             return this.GetGasCFromPByCoalSampleParameter(GetGasP) - pGasPumpStatisticalInfo.PumpGasContentIn1TCoal;
+                                             return this.GetGasCFromPByCoalSampleParameter(dblGasP) - pGasPumpStatisticalInfo.PumpGasContentIn1TCoal;
                                          }
                                      }
                                  case EnumGAPGasValueForecastState.CoalBedExploitAffect:
@@ -650,7 +650,7 @@ namespace IXVOTEC.TELVOZO.GAPServer
                     IArray pArrayFPPoints = new ArrayClass();
                     IFeature pOnlyFParaPoint = m_pForecastParaPointFeatuerLayer.FeatureClass.Search(pQueryFilterAll, false).NextFeature();
                     pArrayFPPoints.Add(pOnlyFParaPoint);
-                    m_pPublicGeoCellMAndFParaPoints = new GeoCellMAndFParaPoints(null, pArrayFPPoints, m_pGAPForecastRuleSettingInfo, m_pEnumGasValueForecastMethod, this.m_pGroundRasterLayer, this.m_pCoalSeamRasterLayer); ;
+                    m_pPublicGeoCellMAndFParaPoints = new GeoCellMAndFParaPoints(null, pArrayFPPoints, m_pGAPForecastRuleSettingInfo, m_pEnumGasValueForecastMethod, this.m_pGroundRasterLayer, this.m_pCoalSeamRasterLayer);
                     return enumFParaPointCountGasPType.OneFPPoint;
                 }
                 else
@@ -662,7 +662,7 @@ namespace IXVOTEC.TELVOZO.GAPServer
                                                                             , m_pGroundRasterLayer
                                                                             , m_pCoalSeamRasterLayer
                                                                             , m_pEnumGasValueForecastMethod);
-                    m_pPublicGeoCellMAndFParaPoints = new GeoCellMAndFParaPoints(null, pArrayFPPoints, m_pGAPForecastRuleSettingInfo, m_pEnumGasValueForecastMethod, this.m_pGroundRasterLayer, this.m_pCoalSeamRasterLayer); ;
+                    m_pPublicGeoCellMAndFParaPoints = new GeoCellMAndFParaPoints(null, pArrayFPPoints, m_pGAPForecastRuleSettingInfo, m_pEnumGasValueForecastMethod, this.m_pGroundRasterLayer, this.m_pCoalSeamRasterLayer);
                     return enumFParaPointCountGasPType.MultiPointsInSameGeoCell;
                 }
             }
@@ -673,7 +673,7 @@ namespace IXVOTEC.TELVOZO.GAPServer
                     IArray pArrayFPPoints = new ArrayClass();
                     IFeature pOnlyFParaPoint = m_pForecastParaPointFeatuerLayer.FeatureClass.Search(pQueryFilterAll, false).NextFeature();
                     pArrayFPPoints.Add(pOnlyFParaPoint);
-                    m_pPublicGeoCellMAndFParaPoints = new GeoCellMAndFParaPoints(null, pArrayFPPoints, m_pGAPForecastRuleSettingInfo, m_pEnumGasValueForecastMethod, this.m_pGroundRasterLayer, this.m_pCoalSeamRasterLayer); ;
+                    m_pPublicGeoCellMAndFParaPoints = new GeoCellMAndFParaPoints(null, pArrayFPPoints, m_pGAPForecastRuleSettingInfo, m_pEnumGasValueForecastMethod, this.m_pGroundRasterLayer, this.m_pCoalSeamRasterLayer);
                     return enumFParaPointCountGasPType.OneFPPoint;
                 }
                 else
@@ -681,7 +681,7 @@ namespace IXVOTEC.TELVOZO.GAPServer
                     IArray pArrayFPPoints = null;
                     if (IsAllForecastParaPointInSameGeoCell(intFPointsCount, out pArrayFPPoints))
                     {
-                        m_pPublicGeoCellMAndFParaPoints = new GeoCellMAndFParaPoints(null, pArrayFPPoints, m_pGAPForecastRuleSettingInfo, m_pEnumGasValueForecastMethod, this.m_pGroundRasterLayer, this.m_pCoalSeamRasterLayer); ;
+                        m_pPublicGeoCellMAndFParaPoints = new GeoCellMAndFParaPoints(null, pArrayFPPoints, m_pGAPForecastRuleSettingInfo, m_pEnumGasValueForecastMethod, this.m_pGroundRasterLayer, this.m_pCoalSeamRasterLayer);
                         return enumFParaPointCountGasPType.MultiPointsInSameGeoCell;
                     }
                     else
@@ -751,16 +751,16 @@ namespace IXVOTEC.TELVOZO.GAPServer
                 IRelationalOperator pRelationalOperator = pPolyline.FromPoint as IRelationalOperator;
                 if (pRelationalOperator.Within(pGeometry))
                 {
-                    double dblPFormPoint = SpatialOpUtil.GetPointDepth(pPolyline.FromPoint, m_pGroundRasterLayer, m_pCoalSeamRasterLayer);
-                    GAPKeyPointInfo pGAPKeyPointInfo = new GAPKeyPointInfo(indx, dblPFormPoint, pPolyline.FromPoint);
+                    double dblFromPointDepth = SpatialOpUtil.GetPointDepth(pPolyline.FromPoint, m_pGroundRasterLayer, m_pCoalSeamRasterLayer);
+                    GAPKeyPointInfo pGAPKeyPointInfo = new GAPKeyPointInfo(indx, dblFromPointDepth, pPolyline.FromPoint);
                     m_DicKeyPoints.Add(indx, pGAPKeyPointInfo);
                     indx++;
                 }
                 pRelationalOperator = pPolyline.ToPoint as IRelationalOperator;
                 if (pRelationalOperator.Within(pGeometry))
                 {
-                    double dblPToPoint = SpatialOpUtil.GetPointDepth(pPolyline.ToPoint, m_pGroundRasterLayer, m_pCoalSeamRasterLayer);
-                    GAPKeyPointInfo pGAPKeyPointInfo = new GAPKeyPointInfo(indx, dblPToPoint, pPolyline.ToPoint);
+                    double dblToPointDepth = SpatialOpUtil.GetPointDepth(pPolyline.ToPoint, m_pGroundRasterLayer, m_pCoalSeamRasterLayer);
+                    GAPKeyPointInfo pGAPKeyPointInfo = new GAPKeyPointInfo(indx, dblToPointDepth, pPolyline.ToPoint);
                     m_DicKeyPoints.Add(indx, pGAPKeyPointInfo);
                 }
                 pFeatureKeyPoint = pCSR_Tectonics.NextFeature();
@@ -796,23 +796,23 @@ namespace IXVOTEC.TELVOZO.GAPServer
                 List<int> pGeoCellBound_List_RelateKeyPoints = new List<int>();
                 Dictionary<int, GAPKeyPointInfo>.ValueCollection.Enumerator dataEnumerator = m_DicKeyPoints.Values.GetEnumerator();
                 dataEnumerator.MoveNext();
-                GAPKeyPointInfo pCoalGasFParaPointInfo = dataEnumerator.Current;
+                GAPKeyPointInfo pGAPKeyPointInfo = dataEnumerator.Current;
 
-                while (pCoalGasFParaPointInfo != null)
+                while (pGAPKeyPointInfo != null)
                 {
-                    IPoint pPoint = pCoalGasFParaPointInfo.Point;
+                    IPoint pPoint = pGAPKeyPointInfo.Point;
                     IRelationalOperator pRelationalOperator = pPoint as IRelationalOperator;
                     if (!pRelationalOperator.Disjoint(pFeatureGeoCell.ShapeCopy))
                     {
-                        pGeoCellBound_List_RelateKeyPoints.Add(pCoalGasFParaPointInfo.Index);
+                        pGeoCellBound_List_RelateKeyPoints.Add(pGAPKeyPointInfo.Index);
 
-                        if (!pCoalGasFParaPointInfo.lstRelateGeoCells.Contains(pFeatureGeoCell.OID))
+                        if (!pGAPKeyPointInfo.lstRelateGeoCells.Contains(pFeatureGeoCell.OID))
                         {
-                            pCoalGasFParaPointInfo.lstRelateGeoCells.Add(pFeatureGeoCell.OID);
+                            pGAPKeyPointInfo.lstRelateGeoCells.Add(pFeatureGeoCell.OID);
                         }
                     }
                     dataEnumerator.MoveNext();
-                    pCoalGasFParaPointInfo = dataEnumerator.Current;
+                    pGAPKeyPointInfo = dataEnumerator.Current;
                 }
                 GeoCellMAndFParaPoints pGeoCellMAndFParaPoints = m_DicGeoCellMAndFParaPoints[pFeatureGeoCell.OID];
                 pGeoCellMAndFParaPoints.KeyPointsIndx = pGeoCellBound_List_RelateKeyPoints;
@@ -838,20 +838,20 @@ namespace IXVOTEC.TELVOZO.GAPServer
 
             Dictionary<int, GAPKeyPointInfo>.ValueCollection.Enumerator keyPointEnumerator = m_DicKeyPoints.Values.GetEnumerator();
             keyPointEnumerator.MoveNext();
-            GAPKeyPointInfo pCoalGasFParaPointInfo = keyPointEnumerator.Current;
+            GAPKeyPointInfo pGAPKeyPointInfo = keyPointEnumerator.Current;
 
-            while (pCoalGasFParaPointInfo != null)
+            while (pGAPKeyPointInfo != null)
             {
-                if (!pCoalGasFParaPointInfo.IsCaled)
+                if (!pGAPKeyPointInfo.IsCaled)
                 {
-                    for (int i = 0; i < pCoalGasFParaPointInfo.lstRelateGeoCells.Count; i++)
+                    for (int i = 0; i < pGAPKeyPointInfo.lstRelateGeoCells.Count; i++)
                     {
-                        pGeoCellMAndFParaPoints = m_DicGeoCellMAndFParaPoints[pCoalGasFParaPointInfo.lstRelateGeoCells[i]];
-                        pGeoCellMAndFParaPoints.AddKeyPointsSortDepthAndCalM(pCoalGasFParaPointInfo.Index);
+                        pGeoCellMAndFParaPoints = m_DicGeoCellMAndFParaPoints[pGAPKeyPointInfo.lstRelateGeoCells[i]];
+                        pGeoCellMAndFParaPoints.AddKeyPointsSortDepthAndCalM(pGAPKeyPointInfo.Index);
                     }
                 }
                 keyPointEnumerator.MoveNext();
-                pCoalGasFParaPointInfo = keyPointEnumerator.Current;
+                pGAPKeyPointInfo = keyPointEnumerator.Current;
             }
         }
         #endregion
@@ -896,18 +896,18 @@ namespace IXVOTEC.TELVOZO.GAPServer
             double a1 = 0, b1 = 20, r = 0.000001;
 
 
-            while (Math.Abs(Temp(a1, pGAPParamAvgValueInfo, GasC)) > r)
+            while (Math.Abs(GasCDifference(a1, pGAPParamAvgValueInfo, GasC)) > r)
             {
-                if (Temp(a1, pGAPParamAvgValueInfo, GasC) * Temp(b1, pGAPParamAvgValueInfo, GasC) > 0)
+                if (GasCDifference(a1, pGAPParamAvgValueInfo, GasC) * GasCDifference(b1, pGAPParamAvgValueInfo, GasC) > 0)
                 {
                     return 0;
                 }
                 else
                 {
                     double middle = (a1 + b1) / 2;
-                    if (Temp(a1, pGAPParamAvgValueInfo, GasC) * Temp(middle, pGAPParamAvgValueInfo, GasC) > 0)
+                    if (GasCDifference(a1, pGAPParamAvgValueInfo, GasC) * GasCDifference(middle, pGAPParamAvgValueInfo, GasC) > 0)
                     {
-                        if (Temp(middle, pGAPParamAvgValueInfo, GasC) * Temp(b1, pGAPParamAvgValueInfo, GasC) > 0)
+                        if (GasCDifference(middle, pGAPParamAvgValueInfo, GasC) * GasCDifference(b1, pGAPParamAvgValueInfo, GasC) > 0)
                         {
                             return 0;
                         }
@@ -916,7 +916,7 @@ namespace IXVOTEC.TELVOZO.GAPServer
                     }
                     else
                     {
-                        if (Temp(middle, pGAPParamAvgValueInfo, GasC) * Temp(b1, pGAPParamAvgValueInfo, GasC) < 0)
+                        if (GasCDifference(middle, pGAPParamAvgValueInfo, GasC) * GasCDifference(b1, pGAPParamAvgValueInfo, GasC) < 0)
                         {
                             return 0;
                         }
@@ -928,7 +928,7 @@ namespace IXVOTEC.TELVOZO.GAPServer
             return a1;
         }
 
-        public static double Temp(double GasP, GAPParamAvgValueInfo pGAPParamAvgValueInfo, double GasC)
+        public static double GasCDifference(double GasP, GAPParamAvgValueInfo pGAPParamAvgValueInfo, double GasC)
         {
             return GetGasCFromPByAdsorbConstant(GasP, pGAPParamAvgValueInfo) - GasC;
         }

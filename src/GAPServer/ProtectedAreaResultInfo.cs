@@ -3,7 +3,7 @@ using ESRI.ArcGIS.Geometry;
 namespace IXVOTEC.TELVOZO.GAPServer
 {
     /// <summary>
-    /// 输入厂址，输出厂址评估后的保护区
+    /// 被保护区及其残余瓦斯压力
     /// </summary>
     public class ProtectedAreaResultInfo
     {

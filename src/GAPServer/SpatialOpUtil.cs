@@ -13,7 +13,7 @@ namespace IXVOTEC.TELVOZO.GAPServer
     internal static class SpatialOpUtil
     {
         /// <summary>
-        /// 从要素层中找出指定搜索范围内的素的再点要素
+        /// 从要素层中找出点周围搜索范围内的第一个要素
         /// </summary>
         /// <param name="SearchDist">搜索范围</param>
         /// <param name="pPoint">输入点</param>
@@ -49,17 +49,17 @@ namespace IXVOTEC.TELVOZO.GAPServer
         {
             try
             {
-                IRaster pCoalRaster = pRasterOverlayer.Raster as IRaster;//展示煤体顶面的栅格
-                IRaster pGndRaster = pRasterUnderlayer.Raster as IRaster;//展示地面的栅格
-
-                IRasterSurface pCoalRasterSurface = new RasterSurfaceClass();//将栅格转化为空间分析可以调用的面
-                pCoalRasterSurface.PutRaster(pCoalRaster, 0);
-                ISurface pCoalSurface = pCoalRasterSurface as ISurface;
+                IRaster pGndRaster = pRasterOverlayer.Raster;//展示地面的栅格
+                IRaster pCoalRaster = pRasterUnderlayer.Raster;//展示煤体顶面的栅格
 
                 IRasterSurface pGndRasterSurface = new RasterSurfaceClass();//将栅格转化为空间分析可以调用的面
                 pGndRasterSurface.PutRaster(pGndRaster, 0);
                 ISurface pGndSurface = pGndRasterSurface as ISurface;
-                double sglDepth = pCoalSurface.GetElevation(pPoint) - pGndSurface.GetElevation(pPoint);
+
+                IRasterSurface pCoalRasterSurface = new RasterSurfaceClass();//将栅格转化为空间分析可以调用的面
+                pCoalRasterSurface.PutRaster(pCoalRaster, 0);
+                ISurface pCoalSurface = pCoalRasterSurface as ISurface;
+                double sglDepth = pGndSurface.GetElevation(pPoint) - pCoalSurface.GetElevation(pPoint);
                 return sglDepth;
             }
             catch (Exception)

@@ -19,11 +19,11 @@ namespace IXVOTEC.TELVOZO.GAPServer
  
 
         /**
-         * 计算任意点在 1 类等值线单元中的 pGasRegolithPressure
+         * 计算只有 1 个测试点的地质单元中任意点的瓦斯压力
          * 
          * param dblPointDetpth          计算点深度
          * param pFParaPointFeature      一个包含的 FParaPoint 的 FeatureLayer* 
-         * param GasRegolithPressure     pGasRegolithPressure    需要求解的 pGasRegolithPressure
+         * param GasRegolithPressure     瓦斯风化带压力
          * param GasRegolithDepth        覆盖层深度
          */
         public static double Get1FaraPoint1GeoCellGasP(double dblPointDetpth,
@@ -36,10 +36,10 @@ namespace IXVOTEC.TELVOZO.GAPServer
             //1 类测试数据 FParaPoint 的高程
             double dblFParaPointDepth = SpatialOpUtil.GetPointDepth(pFParaPointFeature.ShapeCopy as IPoint, pRasterLayerOver, pRasterLayerUnder);
 
-            //深度 压力的经度系数
+            //深度-压力的梯度系数
             double Li = (dblFParaPointGasP - GasRegolithPressure) / (dblFParaPointDepth - GasRegolithDepth);
 
-            //根据 FParaPoint 与当前计算点的深度，计算该任意点的 pGasRegolithPressure
+            //根据 FParaPoint 与当前计算点的深度，计算该任意点的瓦斯压力
             return (dblPointDetpth - dblFParaPointDepth) * Li + dblFParaPointGasP;
         }
     }
