@@ -115,8 +115,8 @@ namespace IXVOTEC.TELVOZO.GAPServer
                 GAPCommonUtil.MakePolygonTopoValid(pGridPolygonList[i].AreaPolygon);
 
                 //稍微打大点以便于合并到地质结果中
-                ITopologicalOperator pTopOp10 = pGridPolygonList[i].AreaPolygon as ITopologicalOperator;
-                pGridPolygonList[i].AreaPolygon = pTopOp10.Buffer(0.1) as IPolygon;
+                ITopologicalOperator pTopOp = pGridPolygonList[i].AreaPolygon as ITopologicalOperator;
+                pGridPolygonList[i].AreaPolygon = pTopOp.Buffer(0.1) as IPolygon;
 
                 if (pGridPolygonList[i].AreaDangerGrade == 0)
                 {
@@ -148,8 +148,8 @@ namespace IXVOTEC.TELVOZO.GAPServer
                 GAPCommonUtil.MakePolygonTopoValid(pFaPolygonList[i].AreaPolygon);
 
                 //稍微打大点以便于合并到网格结果中
-                ITopologicalOperator pTopOp10 = pFaPolygonList[i].AreaPolygon as ITopologicalOperator;
-                pFaPolygonList[i].AreaPolygon = pTopOp10.Buffer(0.1) as IPolygon;
+                ITopologicalOperator pTopOp = pFaPolygonList[i].AreaPolygon as ITopologicalOperator;
+                pFaPolygonList[i].AreaPolygon = pTopOp.Buffer(0.1) as IPolygon;
 
                 if (pFaPolygonList[i].AreaDangerGrade == 1)
                 {
@@ -175,8 +175,8 @@ namespace IXVOTEC.TELVOZO.GAPServer
                 //释放多边形拓扑
                 GAPCommonUtil.MakePolygonTopoValid(pBorePolygonList[i].AreaPolygon);
                 //稍微打大点以便于合并到网格结果中
-                ITopologicalOperator pTopOp10 = pBorePolygonList[i].AreaPolygon as ITopologicalOperator;
-                pBorePolygonList[i].AreaPolygon = pTopOp10.Buffer(0.1) as IPolygon;
+                ITopologicalOperator pTopOp = pBorePolygonList[i].AreaPolygon as ITopologicalOperator;
+                pBorePolygonList[i].AreaPolygon = pTopOp.Buffer(0.1) as IPolygon;
 
                 if (pBorePolygonList[i].AreaDangerGrade == 1)
                 {
@@ -310,8 +310,8 @@ namespace IXVOTEC.TELVOZO.GAPServer
             }
             try
             {
-                string strW = "TSTPERSON='" + (this.m_UserLoginID ?? "").Replace("'", "''") + "'";
-                GAPCommonUtil.DeleteFeatuerFormFeatureClassByFilter(m_pAreaDngResultFeatureLayer, strW);
+                string strFilter = "TSTPERSON='" + (this.m_UserLoginID ?? "").Replace("'", "''") + "'";
+                GAPCommonUtil.DeleteFeatuerFormFeatureClassByFilter(m_pAreaDngResultFeatureLayer, strFilter);
 
                 IRgbColor pRgbColor = new RgbColor();
                 pRgbColor.Red = 255; pRgbColor.Green = 0; pRgbColor.Blue = 0;
@@ -384,8 +384,8 @@ namespace IXVOTEC.TELVOZO.GAPServer
         private int StaticCoalSeamDangerGrade()
         {
             IQueryFilter pQueryFilter = new QueryFilter();
-            string strW = "ToCoal='" + m_pAreaDangerForecastInitInfo.CoalSeamCode + "'";
-            pQueryFilter.WhereClause = strW;
+            string strFilter = "ToCoal='" + m_pAreaDangerForecastInitInfo.CoalSeamCode + "'";
+            pQueryFilter.WhereClause = strFilter;
 
             IFeatureCursor pFeatureCursor = this.m_pObrtAcidPointFeatureLayer.FeatureClass.Search(pQueryFilter, false);
             IFeature pFeature = pFeatureCursor.NextFeature();
@@ -400,8 +400,8 @@ namespace IXVOTEC.TELVOZO.GAPServer
         private IPoint GetLowestObrtAcidPoint()
         {
             ISpatialFilter pSpatialFilter = new SpatialFilter();
-            string strW = "ToCoal='" + m_pAreaDangerForecastInitInfo.CoalSeamCode + "'";
-            pSpatialFilter.WhereClause = strW;
+            string strFilter = "ToCoal='" + m_pAreaDangerForecastInitInfo.CoalSeamCode + "'";
+            pSpatialFilter.WhereClause = strFilter;
 
             IFeatureCursor pFeatureCursor = this.m_pObrtAcidPointFeatureLayer.FeatureClass.Search(pSpatialFilter as IQueryFilter, false);
             IFeature pFeature = pFeatureCursor.NextFeature();
@@ -443,8 +443,8 @@ namespace IXVOTEC.TELVOZO.GAPServer
         /// <returns></returns>
         private int CalclateDangerGradeFromParams(double GasP, double dblf, double dblDeltaP, double dblDepth)
         {
-            double TempValue1 = (0.0075 * dblDepth / dblf - 3) * (GasP - 0.74);
-            double TempValue2 = dblDeltaP / dblf;
+            double dblD = (0.0075 * dblDepth / dblf - 3) * (GasP - 0.74);
+            double dblK = dblDeltaP / dblf;
             if ((0.0075 * dblDepth / dblf - 3) < 0.00001 && (GasP - 0.74) < 0.00001)
             {
                 return 1;
@@ -453,14 +453,14 @@ namespace IXVOTEC.TELVOZO.GAPServer
             {
                 if (this.m_pGAPCoalSeamParamInfo.CoalType == EnumCoalyType.Ash)
                 {
-                    if (TempValue1 >= 0.25 && TempValue2 >= 20)
+                    if (dblD >= 0.25 && dblK >= 20)
                         return 2;
                     else
                         return 1;
                 }
                 else
                 {
-                    if (TempValue1 >= 0.25 && TempValue2 >= 15)
+                    if (dblD >= 0.25 && dblK >= 15)
                         return 2;
                     else
                         return 1;
@@ -470,18 +470,18 @@ namespace IXVOTEC.TELVOZO.GAPServer
             {
                 if (this.m_pGAPCoalSeamParamInfo.CoalType == EnumCoalyType.Ash)
                 {
-                    if (TempValue1 >= 2 && TempValue2 >= 20)
+                    if (dblD >= 2 && dblK >= 20)
                         return 3;
-                    else if (TempValue1 >= 0.25 && TempValue2 >= 20)
+                    else if (dblD >= 0.25 && dblK >= 20)
                         return 2;
                     else
                         return 1;
                 }
                 else
                 {
-                    if (TempValue1 >= 2 && TempValue2 >= 15)
+                    if (dblD >= 2 && dblK >= 15)
                         return 3;
-                    else if (TempValue1 >= 0.25 && TempValue2 >= 15)
+                    else if (dblD >= 0.25 && dblK >= 15)
                         return 2;
                     else
                         return 1;
@@ -1243,16 +1243,16 @@ namespace IXVOTEC.TELVOZO.GAPServer
             double dblLowDepth = FromDepth;
             double dblHighDepth = 2000;
             double dblPrecision = 0.001;
-            while (System.Math.Abs(Temp(dblLowDepth, dblD, intGeoCellOID)) > dblPrecision)
+            while (System.Math.Abs(DDifference(dblLowDepth, dblD, intGeoCellOID)) > dblPrecision)
             {
-                if (Temp(dblLowDepth, dblD, intGeoCellOID) * Temp(dblHighDepth, dblD, intGeoCellOID) > 0)
+                if (DDifference(dblLowDepth, dblD, intGeoCellOID) * DDifference(dblHighDepth, dblD, intGeoCellOID) > 0)
                 {
                     return 0;
                 }
                 double dblMidDepth = (dblLowDepth + dblHighDepth) / 2;
-                if (Temp(dblLowDepth, dblD, intGeoCellOID) * Temp(dblMidDepth, dblD, intGeoCellOID) > 0)
+                if (DDifference(dblLowDepth, dblD, intGeoCellOID) * DDifference(dblMidDepth, dblD, intGeoCellOID) > 0)
                 {
-                    if (Temp(dblMidDepth, dblD, intGeoCellOID) * Temp(dblHighDepth, dblD, intGeoCellOID) > 0)
+                    if (DDifference(dblMidDepth, dblD, intGeoCellOID) * DDifference(dblHighDepth, dblD, intGeoCellOID) > 0)
                     {
                         return 0;
                     }
@@ -1260,7 +1260,7 @@ namespace IXVOTEC.TELVOZO.GAPServer
                 }
                 else
                 {
-                    if (Temp(dblMidDepth, dblD, intGeoCellOID) * Temp(dblHighDepth, dblD, intGeoCellOID) < 0)
+                    if (DDifference(dblMidDepth, dblD, intGeoCellOID) * DDifference(dblHighDepth, dblD, intGeoCellOID) < 0)
                     {
                         return 0;
                     }
@@ -1277,7 +1277,7 @@ namespace IXVOTEC.TELVOZO.GAPServer
         /// <param name="dblD"></param>
         /// <param name="intGeoCellOID"></param>
         /// <returns></returns>
-        private double Temp(double Depth, double dblD, int intGeoCellOID)
+        private double DDifference(double Depth, double dblD, int intGeoCellOID)
         {
             double dblGasP = this.m_pPointGasValueForecast.GetPointGasValue(intGeoCellOID, Depth, null, EnumGasValueType.GasPressure,
                 this.m_pAreaDangerForecastInitInfo.EnumGasValueForecastMethod, EnumGAPGasValueForecastState.HistoryData);
@@ -1291,21 +1291,21 @@ namespace IXVOTEC.TELVOZO.GAPServer
         /// <param name="GasP"></param>
         /// <param name="intGeoCellOID"></param>
         /// <returns></returns>
-        private double GetGasPByDepth(double GasP, int intGeoCellOID)
+        private double GetDepthByGasP(double GasP, int intGeoCellOID)
         {
             double dblLowDepth = 0;
             double dblHighDepth = 2000;
             double dblPrecision = 0.001;
-            while (System.Math.Abs(TempDepth(dblLowDepth, GasP, intGeoCellOID)) > dblPrecision)
+            while (System.Math.Abs(GasPDifference(dblLowDepth, GasP, intGeoCellOID)) > dblPrecision)
             {
-                if (TempDepth(dblLowDepth, GasP, intGeoCellOID) * TempDepth(dblHighDepth, GasP, intGeoCellOID) > 0)
+                if (GasPDifference(dblLowDepth, GasP, intGeoCellOID) * GasPDifference(dblHighDepth, GasP, intGeoCellOID) > 0)
                 {
                     return 0;
                 }
                 double dblMidDepth = (dblLowDepth + dblHighDepth) / 2;
-                if (TempDepth(dblLowDepth, GasP, intGeoCellOID) * TempDepth(dblMidDepth, GasP, intGeoCellOID) > 0)
+                if (GasPDifference(dblLowDepth, GasP, intGeoCellOID) * GasPDifference(dblMidDepth, GasP, intGeoCellOID) > 0)
                 {
-                    if (TempDepth(dblMidDepth, GasP, intGeoCellOID) * TempDepth(dblHighDepth, GasP, intGeoCellOID) > 0)
+                    if (GasPDifference(dblMidDepth, GasP, intGeoCellOID) * GasPDifference(dblHighDepth, GasP, intGeoCellOID) > 0)
                     {
                         return 0;
                     }
@@ -1313,7 +1313,7 @@ namespace IXVOTEC.TELVOZO.GAPServer
                 }
                 else
                 {
-                    if (TempDepth(dblMidDepth, GasP, intGeoCellOID) * TempDepth(dblHighDepth, GasP, intGeoCellOID) < 0)
+                    if (GasPDifference(dblMidDepth, GasP, intGeoCellOID) * GasPDifference(dblHighDepth, GasP, intGeoCellOID) < 0)
                     {
                         return 0;
                     }
@@ -1330,7 +1330,7 @@ namespace IXVOTEC.TELVOZO.GAPServer
         /// <param name="GasP"></param>
         /// <param name="intGeoCellOID"></param>
         /// <returns></returns>
-        private double TempDepth(double Depth, double GasP, int intGeoCellOID)
+        private double GasPDifference(double Depth, double GasP, int intGeoCellOID)
         {
             double dblGasP = this.m_pPointGasValueForecast.GetPointGasValue(intGeoCellOID, Depth, null, EnumGasValueType.GasPressure,
                 this.m_pAreaDangerForecastInitInfo.EnumGasValueForecastMethod, EnumGAPGasValueForecastState.HistoryData);
