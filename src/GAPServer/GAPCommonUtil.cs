@@ -21,10 +21,10 @@ namespace IXVOTEC.TELVOZO.GAPServer
         /// <returns>找到的要素，未找到时为null</returns>
         public static IFeature GetFeatureByOID(IFeatureLayer pFeatureLayer,int OID)
         {
-            string m_Where = string.Format("{0}={1}", "OBJECTID", OID);//按OID构造过滤条件
+            string strWhere = string.Format("{0}={1}", "OBJECTID", OID);//按OID构造过滤条件
             //构造过滤器
             IQueryFilter pQueryFilter = new QueryFilterClass();
-            pQueryFilter.WhereClause = m_Where;
+            pQueryFilter.WhereClause = strWhere;
             //查询游标
             IFeatureCursor pFeatureCursor = pFeatureLayer.FeatureClass.Search(pQueryFilter, false);
             IFeature pFeature = pFeatureCursor.NextFeature();
@@ -107,7 +107,7 @@ namespace IXVOTEC.TELVOZO.GAPServer
         /// <param name="pPolyline">待加厚的polyline</param>
         /// <param name="Space">间距间距予以polyline的投影坐标系有关</param>
         /// <returns></returns>
-        public static IPolyline DentifyPolyline(IPolyline pPolyline, double Space)
+        public static IPolyline DensifyPolyline(IPolyline pPolyline, double Space)
         {
             IPolycurve polyCurve = (IPolycurve)pPolyline;
             //第一个参数为加密间隔，第二个参数为最大偏差
@@ -119,16 +119,16 @@ namespace IXVOTEC.TELVOZO.GAPServer
         {
             IRasterSurface pRasterSurface;
             ISurface pSurface;
-            IGeometry pDentifyedOutGeometry;
+            IGeometry pOutGeometry;
 
             //设置栅格数据
             pRasterSurface = new RasterSurfaceClass();
             pRasterSurface.PutRaster(pRasterLayer.Raster, 0);
             pSurface = (ISurface)pRasterSurface;
-            pDentifyedOutGeometry = new PolylineClass() as IGeometry;
-            pSurface.InterpolateShapeVertices(pPolyline, out pDentifyedOutGeometry);
+            pOutGeometry = new PolylineClass() as IGeometry;
+            pSurface.InterpolateShapeVertices(pPolyline, out pOutGeometry);
 
-            return pDentifyedOutGeometry as IPolyline;
+            return pOutGeometry as IPolyline;
 
         }
         /// <summary>
@@ -144,8 +144,8 @@ namespace IXVOTEC.TELVOZO.GAPServer
         public static IPolyline LinkToPointsToHasZPolyline(double StartX, double StartY, double EndX, double EndY, double Space,IRasterLayer pRasterLayer)
         {
             IPolyline pOriginPolyline = LinkToPointsToPolyline(StartX, StartY, EndX, EndY);
-            IPolyline pDentifyedPoly = DentifyPolyline(pOriginPolyline, Space);
-            return SetPolylineZ(pDentifyedPoly, pRasterLayer);
+            IPolyline pDensifiedPoly = DensifyPolyline(pOriginPolyline, Space);
+            return SetPolylineZ(pDensifiedPoly, pRasterLayer);
         }
         /// <summary>
         /// 通过两个点生成一条带Z值的线（直线）
@@ -160,8 +160,8 @@ namespace IXVOTEC.TELVOZO.GAPServer
             IPolyline pOriginPolyline=new PolylineClass();
             pOriginPolyline.FromPoint=pPointFrom;
             pOriginPolyline.ToPoint=pPointTo;
-            IPolyline pDentifyedPoly = DentifyPolyline(pOriginPolyline, Space);
-            return SetPolylineZ(pDentifyedPoly, pRasterLayer);
+            IPolyline pDensifiedPoly = DensifyPolyline(pOriginPolyline, Space);
+            return SetPolylineZ(pDensifiedPoly, pRasterLayer);
         }
         /// <summary>
         /// 获取Z值
@@ -229,11 +229,11 @@ namespace IXVOTEC.TELVOZO.GAPServer
                 IPointCollection pPointCol = new PolygonClass();
                 for (int i = 0; i < pSEPoints.PointCount; i++)
                 {
-                    object m_ob = System.Reflection.Missing.Value;
+                    object misValue = System.Reflection.Missing.Value;
                     IPoint pPoint = pSEPoints.get_Point(i);
-                    IPoint m_tempPoint = new PointClass();
-                    m_tempPoint.PutCoords(pPoint.X, pPoint.Y);
-                    pPointCol.AddPoint(m_tempPoint, ref m_ob, ref m_ob);
+                    IPoint pTempPoint = new PointClass();
+                    pTempPoint.PutCoords(pPoint.X, pPoint.Y);
+                    pPointCol.AddPoint(pTempPoint, ref misValue, ref misValue);
                 }
                 MakePolygonTopoValid(pPointCol as IPolygon);
                 IPolygon pPolygon = pPointCol as IPolygon;
@@ -265,8 +265,8 @@ namespace IXVOTEC.TELVOZO.GAPServer
                 pFilter.Geometry = pEnvelope;
                 pFilter.SpatialRel = esriSpatialRelEnum.esriSpatialRelIntersects;
 
-                IFeatureCursor lgTableCursor = pFeaturelayer.FeatureClass.Search(pFilter, false);
-                IFeature searchFeature = lgTableCursor.NextFeature();
+                IFeatureCursor pFeatureCursor = pFeaturelayer.FeatureClass.Search(pFilter, false);
+                IFeature searchFeature = pFeatureCursor.NextFeature();
                 return searchFeature;
 
             }

@@ -29,7 +29,7 @@ namespace IXVOTEC.TELVOZO.GAPServer
 
         IXVOTEC.TELVOZO.IsolineBuilder.GridIsolineCreateInfo m_pGridIsolineCreateInfo = null; //格网等值线创建信息
 
-        PointGasValueForecast m_pPointGasPForecast = null;//单点瓦斯参数预测
+        PointGasValueForecast m_pPointGasValueForecast = null;//单点瓦斯参数预测
 
         IFeature m_pAreaFeature = null;//当前自然块要素
 
@@ -68,7 +68,7 @@ namespace IXVOTEC.TELVOZO.GAPServer
             m_pGAPForecastRuleSettingInfo = pGAPForecastRuleSettingInfo;
             m_pIsoLineBuildInitInfo = pIsoLineBuildInitInfo;
             m_pMap = pMap;
-            m_pPointGasPForecast = new PointGasValueForecast(pMap,
+            m_pPointGasValueForecast = new PointGasValueForecast(pMap,
                 MineCode, pIsoLineBuildInitInfo.CoalSeamCode, pGAPForecastRuleSettingInfo
                 , pIsoLineBuildInitInfo.EnumGasValueForecastMethod, pIsoLineBuildInitInfo.EnumGAPGasValueForecastState);
 
@@ -118,7 +118,7 @@ namespace IXVOTEC.TELVOZO.GAPServer
             m_pMap = pMap;
             m_pIsoLineBuildInitInfo = pIsoLineBuildInitInfo;
             m_pGAPForecastRuleSettingInfo = new GAPForecastRuleSettingInfo();//初始值设置
-            m_pPointGasPForecast = new PointGasValueForecast(pMap,
+            m_pPointGasValueForecast = new PointGasValueForecast(pMap,
                 MineCode, pIsoLineBuildInitInfo.CoalSeamCode, m_pGAPForecastRuleSettingInfo
                 , pIsoLineBuildInitInfo.EnumGasValueForecastMethod, pIsoLineBuildInitInfo.EnumGAPGasValueForecastState);
 
@@ -386,8 +386,7 @@ namespace IXVOTEC.TELVOZO.GAPServer
 
                 for (int i = 0; i < pTempPCCoalSeam.PointCount - 1; i++)
                 {
-                    IPoint point = new PointClass();
-                    point = pTempPCCoalSeam.get_Point(i);
+                    IPoint point = pTempPCCoalSeam.get_Point(i);
                     IRelationalOperator pPGMineBorderRO = point as IRelationalOperator;
                     IXVOTEC.TELVOZO.IsolineBuilder.GridDataNodeValueInfo gridValueInfoPoint = null;
                     point.Z = pTempPCGround.get_Point(i).Z - pTempPCCoalSeam.get_Point(i).Z;
@@ -397,7 +396,7 @@ namespace IXVOTEC.TELVOZO.GAPServer
                         MapLayerManagerLib.MapLayerAOUtil.DrawGraphic(m_pMap as IActiveView, point as IGeometry);
 
                         //计算当前点瓦斯指标值
-                        value = m_pPointGasPForecast.GetPointGasValue(pAreaFeature.OID,
+                        value = m_pPointGasValueForecast.GetPointGasValue(pAreaFeature.OID,
                             point.Z, point, m_pIsoLineBuildInitInfo.EnumGasValueType
                             , m_pIsoLineBuildInitInfo.EnumGasValueForecastMethod
                             , m_pIsoLineBuildInitInfo.EnumGAPGasValueForecastState);
@@ -575,7 +574,7 @@ namespace IXVOTEC.TELVOZO.GAPServer
                     if (pRO.Within(pFeature.ShapeCopy))
                     {
                         MapLayerManagerLib.MapLayerAOUtil.DrawGraphic(m_pMap as IActiveView, NoP.esriPoint, pSymbol);
-                        NoP.Value = m_pPointGasPForecast.GetPointGasValue(pFeature.OID, NoP.Depth, NoP.esriPoint, m_pIsoLineBuildInitInfo.EnumGasValueType
+                        NoP.Value = m_pPointGasValueForecast.GetPointGasValue(pFeature.OID, NoP.Depth, NoP.esriPoint, m_pIsoLineBuildInitInfo.EnumGasValueType
                             , m_pIsoLineBuildInitInfo.EnumGasValueForecastMethod, m_pIsoLineBuildInitInfo.EnumGAPGasValueForecastState);
                         NoP.IsValid = true;
                         break;
@@ -591,7 +590,7 @@ namespace IXVOTEC.TELVOZO.GAPServer
                             IFeature pFeature = pArryCurrentGeoCellRelatedGeoCell.get_Element(i) as IFeature;
                             if (pRO2.Within(pFeature.ShapeCopy))
                             {
-                                NoP2.Value = m_pPointGasPForecast.GetPointGasValue(pFeature.OID, NoP2.Depth, NoP2.esriPoint, m_pIsoLineBuildInitInfo.EnumGasValueType
+                                NoP2.Value = m_pPointGasValueForecast.GetPointGasValue(pFeature.OID, NoP2.Depth, NoP2.esriPoint, m_pIsoLineBuildInitInfo.EnumGasValueType
                                     , m_pIsoLineBuildInitInfo.EnumGasValueForecastMethod, m_pIsoLineBuildInitInfo.EnumGAPGasValueForecastState);
                                 NoP2.IsValid = true;
                                 break;
@@ -663,7 +662,7 @@ namespace IXVOTEC.TELVOZO.GAPServer
                     IPoint pIntersectPoint = pPC.get_Point(0);
                     //查找交点处的瓦斯含量值
                     double HaveDepth = SpatialOpUtil.GetPointDepth(pIntersectPoint, m_pGroundRasterLayer, m_pCoalSeamRasterLayer);
-                    double NoPValue = m_pPointGasPForecast.GetPointGasValue(pGeoCellFeature.OID, HaveDepth, pIntersectPoint, m_pIsoLineBuildInitInfo.EnumGasValueType
+                    double NoPValue = m_pPointGasValueForecast.GetPointGasValue(pGeoCellFeature.OID, HaveDepth, pIntersectPoint, m_pIsoLineBuildInitInfo.EnumGasValueType
                             , m_pIsoLineBuildInitInfo.EnumGasValueForecastMethod, m_pIsoLineBuildInitInfo.EnumGAPGasValueForecastState);
 
                     pLine.FromPoint = pIntersectPoint;
@@ -725,9 +724,9 @@ namespace IXVOTEC.TELVOZO.GAPServer
         private List<IXVOTEC.TELVOZO.IsolineBuilder.IsoNodeValueBaseInfo> CalProtectedCoalSeamDensifyPoints()
         { 
             List<IXVOTEC.TELVOZO.IsolineBuilder.IsoNodeValueBaseInfo> pSourceValidNodes = new List<IXVOTEC.TELVOZO.IsolineBuilder.IsoNodeValueBaseInfo>();
-            for (int i = 0; i < m_pPointGasPForecast.lstProtectedAreaResultInfo.Count; i++)
+            for (int i = 0; i < m_pPointGasValueForecast.lstProtectedAreaResultInfo.Count; i++)
             {
-                ProtectedAreaResultInfo protectedAreaResultInfo = m_pPointGasPForecast.lstProtectedAreaResultInfo[i];
+                ProtectedAreaResultInfo protectedAreaResultInfo = m_pPointGasValueForecast.lstProtectedAreaResultInfo[i];
 
                 IClone pProtectedPolyonClone = protectedAreaResultInfo.ProtectedArea as IClone;
                 IPolygon protectedPolygon = pProtectedPolyonClone.Clone() as IPolygon;
@@ -782,7 +781,7 @@ namespace IXVOTEC.TELVOZO.GAPServer
             IPoint p = new PointClass();
             p.X = XPos;
             p.Y = YPos;
-            double dValue = m_pPointGasPForecast.GetPointGasValue(m_pAreaFeature.OID, p, m_pIsoLineBuildInitInfo.EnumGasValueType
+            double dValue = m_pPointGasValueForecast.GetPointGasValue(m_pAreaFeature.OID, p, m_pIsoLineBuildInitInfo.EnumGasValueType
                 , m_pIsoLineBuildInitInfo.EnumGasValueForecastMethod, m_pIsoLineBuildInitInfo.EnumGAPGasValueForecastState);
             IXVOTEC.TELVOZO.IsolineBuilder.IsoNodeValueBaseInfo nodeValueInfo = new IXVOTEC.TELVOZO.IsolineBuilder.GridDataNodeValueInfo(XPos, YPos, dValue);
             return nodeValueInfo;

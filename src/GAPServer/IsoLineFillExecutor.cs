@@ -630,16 +630,16 @@ namespace IXVOTEC.TELVOZO.GAPServer
             {
                 Dictionary<IPolygon, int> pDicTrueValue = new Dictionary<IPolygon, int>();
                 Dictionary<IPolygon, int> pDicFalseValue = new Dictionary<IPolygon, int>();
-                ISimpleFillSymbol sfs = new SimpleFillSymbolClass();
-                IRgbColor color = new RgbColorClass();
+                ISimpleFillSymbol pFillSymbol = new SimpleFillSymbolClass();
+                IRgbColor pColor = new RgbColorClass();
                 for (int i = 0; i < pArraySimplePolygon.Count; i++)
                 {//po从数组拿得的话必须是IPolygon类型，否则字典相应的值永远为0
                     IGeometry pTempPolygon = pArraySimplePolygon.get_Element(i) as IGeometry;
                     pTempPolygon.SpatialReference = pGeoCellFeature.ShapeCopy.SpatialReference;
                     pTempPolygon.SnapToSpatialReference();
-                    color.RGB = color.RGB + 10000;
+                    pColor.RGB = pColor.RGB + 10000;
                     //这个就是传说中的改色法,用于出错时改变颜色
-                    sfs.Color = color;
+                    pFillSymbol.Color = pColor;
                     pDicTrueValue.Add(pTempPolygon as IPolygon, 0);
                     pDicFalseValue.Add(pTempPolygon as IPolygon, 0);
                 }
@@ -658,9 +658,9 @@ namespace IXVOTEC.TELVOZO.GAPServer
                             for (int iii = 0; iii < pArraySimplePolygon.Count; iii++)
                             {
                                 IPolygon pTempPolygon = pArraySimplePolygon.get_Element(iii) as IPolygon;
-                                IRelationalOperator pPloygonProreSpatRelation = pTempGridDataNodeValueInfo.esriPoint as IRelationalOperator;
+                                IRelationalOperator pNodeRelationalOperator = pTempGridDataNodeValueInfo.esriPoint as IRelationalOperator;
                                 
-                                if (pPloygonProreSpatRelation.Within(pTempPolygon))
+                                if (pNodeRelationalOperator.Within(pTempPolygon))
                                 {
                                     switch (m_pIsoLineFillInitInfo.FillRangeType)
                                     {
