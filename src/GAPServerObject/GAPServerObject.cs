@@ -58,7 +58,7 @@ namespace IXVOTEC.TELVOZO.GAPServer
 
         #endregion
 
-        #region 成语变量申明
+        #region 成员变量声明
 
         private IXVOTEC.TELVOZO.GAPCommon.ServerSdeMapUpDateDelegate m_ServerSdeMapUpDate;
         private IXVOTEC.TELVOZO.GAPCommon.GAPGasValueForecastFinishedDelegate m_GAPGasValueForecastFinished;
@@ -67,11 +67,11 @@ namespace IXVOTEC.TELVOZO.GAPServer
         /// <summary>
         /// 集团公司代码
         /// </summary>
-        private string m_ToGroupCode = "";
+        private string m_GroupCode = "";
         /// <summary>
         /// 子矿井代码
         /// </summary>
-        private string m_ToMineCode = "";
+        private string m_MineCode = "";
         /// <summary>
         /// 内存地图
         /// </summary>
@@ -82,8 +82,8 @@ namespace IXVOTEC.TELVOZO.GAPServer
         #region 构造函数和析构函数
         public GAPServerObject(string GroupCode, string MineCode, IMap pMemoryMap)
         {
-            m_ToGroupCode = GroupCode;
-            m_ToMineCode = MineCode;
+            m_GroupCode = GroupCode;
+            m_MineCode = MineCode;
             m_MemoryMap = pMemoryMap;
         }
         #endregion
@@ -157,14 +157,14 @@ namespace IXVOTEC.TELVOZO.GAPServer
         /// </summary>
         public string GroupCode
         {
-            get { return m_ToGroupCode; }
+            get { return m_GroupCode; }
         }
         /// <summary>
         /// 代表子矿井的代码
         /// </summary>
         public string MineCode
         {
-            get { return m_ToMineCode; }
+            get { return m_MineCode; }
         }
         /// <summary>
         /// 服务的名称
@@ -372,7 +372,7 @@ namespace IXVOTEC.TELVOZO.GAPServer
                     GAPForecastLogInfo pGAPForecastLogInfo = new GAPForecastLogInfo(pGAPListenerBase.MineCode, pIsoLineFillInitInfo.CoalSeamCode
                                                                                     , pGAPListenerBase.UserLoginID, 
                                                                                     EnumGAPForecastTaskType.GasValueFillIsoLine,
-                                                                                    (EnumGasValueType)(Convert.ToInt32(pIsoLineFillInitInfo.FillValueType)),
+                                                                                    (EnumGasValueType)pIsoLineFillInitInfo.FillValueType,
                                                                                     pIsoLineFillInitInfo.EnumGasValueForecastMethod,
                                                                                     pIsoLineFillInitInfo.EnumGAPGasValueForecastState);
                     pGAPForecastLogInfo.SaveToDB();

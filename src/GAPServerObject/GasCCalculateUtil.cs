@@ -33,7 +33,7 @@ namespace IXVOTEC.TELVOZO.GAPServer
 
             int nACounter = 0;
             int nBCounter = 0;
-            int nWATERPERCounter = 0;
+            int nAadCounter = 0;
             int nMadCounter = 0;
             int nFCounter = 0;
             int nARDCounter = 0;
@@ -109,7 +109,7 @@ namespace IXVOTEC.TELVOZO.GAPServer
                         object vValue = pFeature.get_Value(nFieldIndex);
                         if (!Convert.IsDBNull(vValue))
                         {
-                            nWATERPERCounter++;
+                            nAadCounter++;
                             sglParamAad = sglParamAad + Convert.ToSingle(vValue);
                         }
                     }
@@ -143,7 +143,7 @@ namespace IXVOTEC.TELVOZO.GAPServer
 
                 if (nACounter > 0)
                 {
-                    sglParamA = sglParamA / Convert.ToSingle(nACounter);
+                    sglParamA = sglParamA / nACounter;
                 }
                 else
                 {
@@ -152,16 +152,16 @@ namespace IXVOTEC.TELVOZO.GAPServer
 
                 if (nBCounter > 0)
                 {
-                    sglParamB = sglParamB / Convert.ToSingle(nBCounter);
+                    sglParamB = sglParamB / nBCounter;
                 }
                 else
                 {
                     sglParamB = 0;
                 }
 
-                if (nWATERPERCounter > 0)
+                if (nAadCounter > 0)
                 {
-                    sglParamAad = sglParamAad / Convert.ToSingle(nWATERPERCounter);
+                    sglParamAad = sglParamAad / nAadCounter;
                 }
                 else
                 {
@@ -170,7 +170,7 @@ namespace IXVOTEC.TELVOZO.GAPServer
 
                 if (nMadCounter > 0)
                 {
-                    sglParamMad = sglParamMad / Convert.ToSingle(nMadCounter);
+                    sglParamMad = sglParamMad / nMadCounter;
                 }
                 else
                 {
@@ -179,7 +179,7 @@ namespace IXVOTEC.TELVOZO.GAPServer
 
                 if (nFCounter > 0)
                 {
-                    sglParamF = sglParamF / Convert.ToSingle(nFCounter);
+                    sglParamF = sglParamF / nFCounter;
                 }
                 else
                 {
@@ -188,7 +188,7 @@ namespace IXVOTEC.TELVOZO.GAPServer
 
                 if (nARDCounter > 0)
                 {
-                    sglParamARD = sglParamARD / Convert.ToSingle(nARDCounter);
+                    sglParamARD = sglParamARD / nARDCounter;
                 }
                 else
                 {
@@ -237,15 +237,15 @@ namespace IXVOTEC.TELVOZO.GAPServer
                     sglFirst = 0;
                 }
 
-                sglSec = (100 - sglParamAad - sglParamMad) / Convert.ToSingle(100);
+                sglSec = (100 - sglParamAad - sglParamMad) / 100f;
 
                 if (Math.Abs(1 + 0.31 * sglParamMad) > 0.00001)
                 {
-                    sglFourth = Convert.ToSingle(Convert.ToSingle(1) / (1 + 0.31 * sglParamMad));
+                    sglFourth = Convert.ToSingle(1 / (1 + 0.31 * sglParamMad));
                 }
                 else
                 {
-                    sglFourth = Convert.ToSingle(1);
+                    sglFourth = 1f;
                 }
 
 
@@ -275,15 +275,15 @@ namespace IXVOTEC.TELVOZO.GAPServer
             {
                 float sglGasP;
 
-                float sglSec = (100 - sglParamMad - sglParamAad) / Convert.ToSingle(100);
-                float sglFourth = Convert.ToSingle(Convert.ToSingle(1) / (1 + 0.31 * sglParamMad));
+                float sglSec = (100 - sglParamMad - sglParamAad) / 100f;
+                float sglFourth = Convert.ToSingle(1 / (1 + 0.31 * sglParamMad));
 
                 float sglFirst = T * sglParamF / sglParamARD;
 
                 float sglPow2 = (sglParamA * sglParamB * sglSec * sglFourth + sglSec * sglFirst - sglParamB * sglGasC) * (sglParamA * sglParamB * sglSec * sglFourth + sglSec * sglFirst - sglParamB * sglGasC) + 4 * (sglParamB * sglSec * sglFirst * sglGasC);
                 if (Math.Abs(2 * sglFirst * sglSec * sglParamB) < 0.00001)
                 {
-                    sglGasP = Convert.ToSingle(0);
+                    sglGasP = 0f;
                 }
                 else
                 {
@@ -293,7 +293,7 @@ namespace IXVOTEC.TELVOZO.GAPServer
                     }
                     else
                     {
-                        sglGasP = Convert.ToSingle(0);
+                        sglGasP = 0f;
                     }
                 }
 
@@ -308,16 +308,16 @@ namespace IXVOTEC.TELVOZO.GAPServer
 
         }
 
-        public static double SFtEST(double p, double a, double b, double Aad, double F, double ARD, double Mad)
+        public static double PtoC(double p, double a, double b, double Aad, double F, double ARD, double Mad)
         {
             double T = 10;
 
-            double gc = SFtEST(p,  a,  b,  Aad,  F,  ARD,  Mad, T);
+            double gc = PtoC(p,  a,  b,  Aad,  F,  ARD,  Mad, T);
 
             return gc;
         }
 
-        public static double SFtEST(double p, double a, double b, double Aad, double F, double ARD, double Mad,double T)
+        public static double PtoC(double p, double a, double b, double Aad, double F, double ARD, double Mad,double T)
         {
             double gc = 0;
 
