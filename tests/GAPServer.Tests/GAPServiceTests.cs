@@ -43,7 +43,7 @@ namespace IXVOTEC.TELVOZO.GAPServer.Tests
 
                 IGAPServer pServer = (IGAPServer)Activator.GetObject(typeof(IGAPServer),
                     "tcp://localhost:" + ConfigurationManager.AppSettings["GAPServerPort"] + "/GAPServer");
-                TestListener pListener = new TestListener("job1");
+                TestListener pListener = new TestListener("service");
                 pServer.OnServerSdeMapUpDate += pListener.ServerSdeMapUpDateCallback;
                 pServer.OnGAPGasValueForecastFinished += pListener.GAPGasValueForecastFinishedCallback;
                 pServer.OnNotifyClientServerWillShutdown += pListener.NotifyClientServerWillShutdownCallback;
@@ -59,7 +59,7 @@ namespace IXVOTEC.TELVOZO.GAPServer.Tests
                 Assert.False(pListener.Sender is GAPServerObject);
 
                 //客户端撤下的监听器：地图更新的通知送不到它，服务端把它从订阅中去除
-                TestListener pGoneListener = new TestListener("job1gone");
+                TestListener pGoneListener = new TestListener("gone");
                 pServer.OnServerSdeMapUpDate += pGoneListener.ServerSdeMapUpDateCallback;
                 Assert.Equal(2, pServer.OnlineClientInfo.Count);
                 RemotingServices.Disconnect(pGoneListener);
