@@ -536,14 +536,12 @@ namespace IXVOTEC.TELVOZO.GAPServer
         }
 
         /// <summary>
-        /// 计算煤孔的最大深度的点及其附近的点的权值得瓦斯压力值，权值为-1
-        /// 煤为封闭的煤线深度的位置点，这个是H值排序的时候内脏排序的时候依是由最大开始，
-        /// 且依次有影响权值计算的值
+        /// 以最深的测点为基点，按测点两两之间的平均斜率外推计算瓦斯压力值
         /// </summary>
-        /// <param name="h">按照高度由大到小排序的度数数组</param>
+        /// <param name="h">测点的深度数组</param>
         /// <param name="p">瓦斯压力数组</param>
         /// <param name="n">统计钻孔的个数</param>
-        /// <param name="realh">实际钻孔排序的最大深度</param>
+        /// <param name="realh">计算深度</param>
         /// <returns></returns>
         public static double GetTectonicDisappearGeoCellDeepP(double[] p, double[] h, double realh, int n)
         { 
@@ -569,14 +567,12 @@ namespace IXVOTEC.TELVOZO.GAPServer
             }
         }
         /// <summary>
-        /// 计算煤孔的最大深度的点及其附近的点的权值得瓦斯压力值，权值为-1
-        /// 煤为封闭的煤线深度的位置点，这个是H值排序的时候内脏排序的时候依是由最大开始，
-        /// 且依次有影响权值计算的值
+        /// 以边界点为基点，按测点两两之间的平均斜率外推计算瓦斯压力值
         /// </summary>
-        /// <param name="h">按照高度由大到小排序的度数数组</param>
+        /// <param name="h">测点的深度数组</param>
         /// <param name="p">瓦斯压力数组</param>
         /// <param name="n">统计钻孔的个数</param>
-        /// <param name="realh">实际钻孔排序的最大深度</param>
+        /// <param name="realh">计算深度</param>
         /// <param name="BaseP">边界瓦斯压力</param>
         /// <param name="BaseH">边界深度</param>
         /// <returns></returns>

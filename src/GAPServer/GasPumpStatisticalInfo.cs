@@ -177,7 +177,7 @@ namespace IXVOTEC.TELVOZO.GAPServer
         #region 临时方法
         /// <summary>
         /// 计算抽放期间吨煤抽放的瓦斯量
-        /// 1、计算的是开始时间到结束时间的瓦斯含量吨词
+        /// 1、计算的是开始时间到结束时间的吨煤瓦斯含量
         /// 2、公式的方法是网上给的
         /// </summary>
         /// <param name="PumpMinites">抽放持续时间，单位分钟</param>

@@ -326,7 +326,7 @@ namespace IXVOTEC.TELVOZO.GAPServer
 
 		//地质单元/单点煤与瓦斯突出预测
 		/// <summary>
-		/// 计算c当前地质单元值
+		/// 计算当前地质单元中预测点的瓦斯压力
 		/// </summary>
 		/// <param name="pGeoCellFeature">地质单元对象</param>
 		/// <param name="dblPointDepth">单元P值埋藏深度</param>
