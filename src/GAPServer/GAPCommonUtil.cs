@@ -5,6 +5,7 @@ using ESRI.ArcGIS.esriSystem;
 using ESRI.ArcGIS.GeoAnalyst;
 using ESRI.ArcGIS.Geodatabase;
 using ESRI.ArcGIS.Analyst3D;
+using IXVOTEC.TELVOZO.ServerCommon;
 namespace IXVOTEC.TELVOZO.GAPServer
 {
     public class GAPCommonUtil
@@ -76,6 +77,40 @@ namespace IXVOTEC.TELVOZO.GAPServer
             catch (Exception e)
             {
                 throw;
+            }
+        }
+        /// <summary>
+        /// 在服务端工作空间的编辑会话中执行保存：不在编辑中时开始编辑，保存后结束编辑并发布版本，
+        /// 出错时放弃本次编辑；已在编辑中时只执行保存，只结束本方法开始的编辑
+        /// </summary>
+        /// <param name="pSave">保存操作</param>
+        public static void SaveInEditSession(Action pSave)
+        {
+            IWorkspaceEdit pWorkspaceEdit = ServerMapEntity.Instance.CurWorkSpace as IWorkspaceEdit;
+            bool IsStartEditing = !pWorkspaceEdit.IsBeingEdited();
+            if (IsStartEditing)
+            {
+                pWorkspaceEdit.StartEditing(false);
+                pWorkspaceEdit.StartEditOperation();
+            }
+            try
+            {
+                pSave();
+            }
+            catch
+            {
+                if (IsStartEditing)//出错时放弃本次编辑
+                {
+                    pWorkspaceEdit.AbortEditOperation();
+                    pWorkspaceEdit.StopEditing(false);
+                }
+                throw;
+            }
+            if (IsStartEditing)
+            {
+                pWorkspaceEdit.StopEditOperation();
+                ServerMapEntity.Instance.PostVersion();
+                pWorkspaceEdit.StopEditing(true);
             }
         }
         /// <summary>

@@ -177,34 +177,12 @@ namespace IXVOTEC.TELVOZO.GAPServer
 
                 if (IsSaveToFeatureLayer)
                 {
-                    IWorkspaceEdit pCurWorkspaceEdit = ServerCommon.ServerMapEntity.Instance.CurWorkSpace as IWorkspaceEdit;
-                    bool IsStartEditing = !pCurWorkspaceEdit.IsBeingEdited();//只结束本方法开始的编辑
-                    if (IsStartEditing)
-                    {
-                        pCurWorkspaceEdit.StartEditing(false);
-                        pCurWorkspaceEdit.StartEditOperation();
-                    }
-                    try
+                    GAPCommonUtil.SaveInEditSession(delegate
                     {
                         string Filter = "USERID='" + (m_UserLoginID ?? "").Replace("'", "''") + "'";
                         GAPCommonUtil.DeleteFeatuerFormFeatureClassByFilter(m_pIsoLineFeatureLayer, Filter);
                         SaveIsoLineToFeatureLayer(slistIsoLineRsltInfo);
-                    }
-                    catch
-                    {
-                        if (IsStartEditing)//出错时放弃本次编辑
-                        {
-                            pCurWorkspaceEdit.AbortEditOperation();
-                            pCurWorkspaceEdit.StopEditing(false);
-                        }
-                        throw;
-                    }
-                    if (IsStartEditing)
-                    {
-                        pCurWorkspaceEdit.StopEditOperation();
-                        ServerCommon.ServerMapEntity.Instance.PostVersion();
-                        pCurWorkspaceEdit.StopEditing(true);
-                    }
+                    });
                 }
 
                 return slistIsoLineRsltInfo;
@@ -243,35 +221,12 @@ namespace IXVOTEC.TELVOZO.GAPServer
 
                 if (IsSaveToFeatureLayer)
                 {
-                    IWorkspaceEdit pCurWorkspaceEdit = ServerCommon.ServerMapEntity.Instance.CurWorkSpace as IWorkspaceEdit;
-                    bool IsStartEditing = !pCurWorkspaceEdit.IsBeingEdited();//只结束本方法开始的编辑
-                    if (IsStartEditing)
-                    {
-                        pCurWorkspaceEdit.StartEditing(false);
-                        pCurWorkspaceEdit.StartEditOperation();
-                    }
-                    try
+                    GAPCommonUtil.SaveInEditSession(delegate
                     {
                         string Filter = "USERID='" + (m_UserLoginID ?? "").Replace("'", "''") + "'";
                         GAPCommonUtil.DeleteFeatuerFormFeatureClassByFilter(m_pIsoLineFeatureLayer, Filter);
                         SaveIsoLineToFeatureLayer(slistIsoLineRsltInfo);
-                    }
-                    catch
-                    {
-                        if (IsStartEditing)//出错时放弃本次编辑
-                        {
-                            pCurWorkspaceEdit.AbortEditOperation();
-                            pCurWorkspaceEdit.StopEditing(false);
-                        }
-                        throw;
-                    }
-
-                    if (IsStartEditing)
-                    {
-                        pCurWorkspaceEdit.StopEditOperation();
-                        ServerCommon.ServerMapEntity.Instance.PostVersion();
-                        pCurWorkspaceEdit.StopEditing(true);
-                    }
+                    });
                 }
 
                 return slistIsoLineRsltInfo;

@@ -143,34 +143,12 @@ namespace IXVOTEC.TELVOZO.GAPServer
 
             if (IsSaveToFeatureLayer == true)
             {
-                IWorkspaceEdit pWorkspaceEdit = ServerMapEntity.Instance.CurWorkSpace as IWorkspaceEdit;
-                bool IsStartEditing = !pWorkspaceEdit.IsBeingEdited();//只结束本方法开始的编辑
-                if (IsStartEditing)
-                {
-                    pWorkspaceEdit.StartEditing(false);
-                    pWorkspaceEdit.StartEditOperation();
-                }
-                try
+                GAPCommonUtil.SaveInEditSession(delegate
                 {
                     string strFilter = "USERID='" + (m_UserLoginID ?? "").Replace("'", "''") + "'";
                     GAPCommonUtil.DeleteFeatuerFormFeatureClassByFilter(m_pIsoLineFillFeatureLayer, strFilter);//根据用户删除数据
                     SaveIsoLineFillResultToFeatureLayer(pListIsoLineFillResultInfo);
-                }
-                catch
-                {
-                    if (IsStartEditing)//出错时放弃本次编辑
-                    {
-                        pWorkspaceEdit.AbortEditOperation();
-                        pWorkspaceEdit.StopEditing(false);
-                    }
-                    throw;
-                }
-                if (IsStartEditing)
-                {
-                    pWorkspaceEdit.StopEditOperation();
-                    ServerMapEntity.Instance.PostVersion();
-                    pWorkspaceEdit.StopEditing(true);
-                }
+                });
             }
             return pListIsoLineFillResultInfo;
         }

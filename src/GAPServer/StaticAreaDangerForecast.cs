@@ -301,14 +301,7 @@ namespace IXVOTEC.TELVOZO.GAPServer
             }
 
 
-            IWorkspaceEdit pWorkspaceEdit = ServerMapEntity.Instance.CurWorkSpace as IWorkspaceEdit;
-            bool IsStartEditing = !pWorkspaceEdit.IsBeingEdited();//只结束本方法开始的编辑
-            if (IsStartEditing)
-            {
-                pWorkspaceEdit.StartEditing(false);
-                pWorkspaceEdit.StartEditOperation();
-            }
-            try
+            GAPCommonUtil.SaveInEditSession(delegate
             {
                 string strFilter = "TSTPERSON='" + (this.m_UserLoginID ?? "").Replace("'", "''") + "'";
                 GAPCommonUtil.DeleteFeatuerFormFeatureClassByFilter(m_pAreaDngResultFeatureLayer, strFilter);
@@ -359,22 +352,7 @@ namespace IXVOTEC.TELVOZO.GAPServer
                     }
                     pFeature.Store();
                 }
-            }
-            catch
-            {
-                if (IsStartEditing)//出错时放弃本次编辑
-                {
-                    pWorkspaceEdit.AbortEditOperation();
-                    pWorkspaceEdit.StopEditing(false);
-                }
-                throw;
-            }
-            if (IsStartEditing)
-            {
-                pWorkspaceEdit.StopEditOperation();
-                ServerMapEntity.Instance.PostVersion();
-                pWorkspaceEdit.StopEditing(true);
-            }
+            });
         }
 
         /// <summary>
